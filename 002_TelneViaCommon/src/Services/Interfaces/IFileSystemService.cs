@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace TelneVia.Common.Services.Interfaces
+{
+    public interface IFileSystemService
+    {
+        IList<string> GetPresetConfigurationFiles();
+        IList<string> InitializePresetConfigurationFiles();
+        /// <summary>
+        /// Returns an ObservableCollection, so WPF bindings see items added or removed without
+        /// replacing the collection.
+        /// </summary>
+        ObservableCollection<string> GetRecentConfigurationFiles(string recentFilePath);
+        ObservableCollection<string> InitializeRecentConfigurationFiles(string recentFilePath = "");
+        void AddRecentConfigurationFile(string path);
+        void ClearRecentConfigurationFiles();
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Runtime.CompilerServices;
+using TelviTia.Data;
+
+namespace TelneVia.Usb
+{
+    public static class AS6031Extensions
+    {
+        /// <summary>
+        /// Checks a register value written to the given address; only address 0xC5 has a rule, and
+        /// all other addresses return ALL_OK.
+        /// </summary>
+        public static AS6031.ConfigurationErrorFlags VerifyConfiguration(this UInt32 i, ushort address)
+        {
+            AS6031.ConfigurationErrorFlags ret = AS6031.ConfigurationErrorFlags.ALL_OK;
+            if (address == 0xC5)
+            {
+                AS6031.ClockPowerManagementFlags flags = (AS6031.ClockPowerManagementFlags)i;
+                bool divDefined = flags.HasFlag(AS6031.ClockPowerManagementFlags.HSC_DIV);
+                bool divMode = flags.HasFlag(AS6031.ClockPowerManagementFlags.HSC_DIV_MODE);
+                // HSC_DIV and HSC_DIV_MODE must be set together or cleared together.
+                if (divDefined != divMode)
+                {
+                    ret |= AS6031.ConfigurationErrorFlags.DIV_MODE_MISMATCH;
+                }
+            }
+            return ret;
+        }
+        public static AS6031.ConfigurationErrorFlags VerifyConfiguration(this UInt32 i, AS6031.ConfigurationRegisterAddress address)
+        {
+            return VerifyConfiguration(i, (ushort)address);
+        }
+
+    }
+}
