@@ -1,4 +1,3 @@
-using LibUsbDotNet;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,5 +1,3 @@
-using LibUsbDotNet;
-using LibUsbDotNet.Main;
 using System;
 using System.Collections.Generic;
 using System.IO;

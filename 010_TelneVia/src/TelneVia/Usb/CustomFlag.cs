@@ -1,5 +1,4 @@
 using TelviTia.Data;
-using LibUsbDotNet.Descriptors;
 
 namespace TelneVia.Usb
 {

@@ -1,4 +1,3 @@
-using LibUsbDotNet.Descriptors;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System;
-using LibUsbDotNet.Descriptors;
 using System.Web.Script.Serialization;
 using System.Runtime.CompilerServices;
 

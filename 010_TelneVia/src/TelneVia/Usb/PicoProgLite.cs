@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using TelviTia.Scheduling;
-using LibUsbDotNet.Main;
 using TelneVia.Usb;
 
 namespace TelneVia.Usb
