@@ -70,7 +70,7 @@ namespace TelneVia.UFM02Dashboard.Models
             // dummy and dummy-only guards block device actions.
             IsPicoProgDummy = true;
             FirmwareVersion = "";
-            ChipType = ChipType.Unknown;
+            ChipType = ChipType.UNKNOWN;
             InterfaceType = PicoProgInterface.PicoProgInterfaceType.None;
             IoInterfaceType = PicoProgInterface.IoInterfaceType.Disconnected;
         }

@@ -74,7 +74,7 @@ namespace TelneVia.UFM02Dashboard.Services
 
         protected bool IsInitialized => PicoProgInfo.IsInitialized;
         protected bool IsDummy => PicoProgInfo.IsPicoProgDummy;
-        protected bool IsPicoProgLite => PicoProgInfo.InterfaceType == PicoProgInterface.PicoProgInterfaceType.Lite;
+        protected bool IsPicoProgLite => PicoProgInfo.InterfaceType == PicoProgInterface.PicoProgInterfaceType.PicoProgLite;
 
         private INotificationService NotificationService { get; }
         private IDialogService DialogService { get; }
@@ -221,6 +221,7 @@ namespace TelneVia.UFM02Dashboard.Services
                         PicoProgInfo.FirmwarePath = DialogService.OpenFile(Strings.DialogOpenPicoProgFirmwareTitle,
                             Strings.DialogOpenPicoProgFirmwareFilter,
                             TelneVia.Common.Services.DialogService.FileTypes.Any, "");
+                        PicoProgInterface.SharedDeviceManager.FirmwarePath = PicoProgInfo.FirmwarePath;
                     }
 
                     try
@@ -233,7 +234,7 @@ namespace TelneVia.UFM02Dashboard.Services
                             DeviceInterface.Init();
 
                             PicoProgInfo.IsInitialized = true;
-                            PicoProgInfo.IsPicoProgDummy = picoProg.Type == PicoProgInterface.PicoProgInterfaceType.Dummy;
+                            PicoProgInfo.IsPicoProgDummy = picoProg.Type == PicoProgInterface.PicoProgInterfaceType.PicoProgDummy;
                             PicoProgInfo.FirmwareVersion = picoProg.ReadPicoProgFirmwareVersion();
                             PicoProgInfo.InterfaceType = picoProg.Type;
                             PicoProgInfo.IoInterfaceType = picoProg.IoType;
@@ -241,7 +242,7 @@ namespace TelneVia.UFM02Dashboard.Services
 
                             // Serial number, log format and disconnect handling are set up only
                             // when the chip type is known or the chip answers a connection test.
-                            if (DeviceInterface.ChipType != ChipType.Unknown || picoProg.TestChipConnection())
+                            if (DeviceInterface.ChipType != ChipType.UNKNOWN || picoProg.TestChipConnection())
                             {
                                 DeviceInterface.ReloadSerialNumber();
 
@@ -377,7 +378,7 @@ namespace TelneVia.UFM02Dashboard.Services
 
                 DeviceInterface.Disconnected -= DeviceInterface_Disconnected;
                 DeviceInterface = null;
-                PicoProgInfo.ChipType = default(ChipType);
+                PicoProgInfo.ChipType = ChipType.UNKNOWN;
 
                 timerCheckCommunication.Start();
             }
@@ -473,6 +474,17 @@ namespace TelneVia.UFM02Dashboard.Services
 
         public void ReloadErrorFlags()
         {
+            if (IsInitialized && DeviceInterface != null && !IsMeasuring)
+            {
+                try
+                {
+                    DeviceInterface.StatusResultRegister.ReloadErrorFlags();
+                }
+                catch (TelneViaUsbException ex)
+                {
+                    Log.Exception(ex);
+                }
+            }
         }
 
         public void ReloadSerialNumber()

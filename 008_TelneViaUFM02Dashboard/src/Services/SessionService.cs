@@ -57,7 +57,7 @@ namespace TelneVia.UFM02Dashboard.Services
 						}
 						catch (TelneViaUsbException scioException)
 						{
-							if (scioException.Code == TelneViaUsbException.ErrorCode.SessionChipTypeMismatch)
+							if (scioException.Code == TelneViaUsbException.ErrorCode.SESSION_CHIP_TYPE_MISMATCH)
 							{
 								if (DialogService.Confirm(Strings.DialogLoadSessionChipTypeMismatchMessage, Strings.DialogLoadSessionChipTypeMismatchTitle, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes, MessageBoxResult.No))
 								{

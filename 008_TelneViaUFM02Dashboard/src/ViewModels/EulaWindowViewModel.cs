@@ -1,5 +1,4 @@
 using System.Windows;
-using TelviTia.Common.Localization;
 using TelneVia.Common.Commands;
 using TelneVia.Common.Services.Interfaces;
 using TelneVia.UFM02Dashboard.Localization;

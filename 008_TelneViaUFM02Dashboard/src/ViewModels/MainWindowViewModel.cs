@@ -3,12 +3,10 @@ using System.IO;
 using System.Collections.Generic;
 using TelneVia.Common.Commands;
 using TelneVia.Common.Services.Interfaces;
-using TelneVia.Companion;
 using TelneVia.UFM02Dashboard.Models;
 using TelneVia.UFM02Dashboard.Services.Interfaces;
 using TelneVia.UFM02Dashboard.ViewModels.Interfaces;
 using TelviTia.Common.Utilities;
-using TelviTia.Communication;
 using TelviTia.Data;
 using TelviTia.Shepherd.Logging;
 using TelviTia.Shepherd.Utilities;
@@ -36,6 +34,9 @@ namespace TelneVia.UFM02Dashboard.ViewModels
         private string selectedRecentConfigurationFile;
 
         private DelegateCommand setDefaultStoreDataFileCommand;
+        private DelegateCommand<string> loadConfigCommand;
+        private DelegateCommand loadConfigBrowseCommand;
+        private DelegateCommand clearRecentConfigsCommand;
 
 		#endregion Fields
 
@@ -114,6 +115,18 @@ namespace TelneVia.UFM02Dashboard.ViewModels
         public DelegateCommand SetDefaultStoreDataFileCommand => setDefaultStoreDataFileCommand ?? (setDefaultStoreDataFileCommand = new DelegateCommand(ExecuteSetDefaultStoreDataFileCommand
             , () => DeviceInterface != null));
 
+        /// <summary>
+        /// Loads the configuration file given as parameter (the selected preset or recent file)
+        /// into the chip.
+        /// </summary>
+        public DelegateCommand<string> LoadConfigCommand => loadConfigCommand ?? (loadConfigCommand = new DelegateCommand<string>(ExecuteLoadConfigCommand
+            , filePath => DeviceInterface != null));
+
+        public DelegateCommand LoadConfigBrowseCommand => loadConfigBrowseCommand ?? (loadConfigBrowseCommand = new DelegateCommand(ExecuteLoadConfigBrowseCommand
+            , () => DeviceInterface != null));
+
+        public DelegateCommand ClearRecentConfigsCommand => clearRecentConfigsCommand ?? (clearRecentConfigsCommand = new DelegateCommand(FileSystemService.ClearRecentConfigurationFiles));
+
 		#region Constructor
 
 		public MainWindowViewModel(IPicoProgService picoProgService, IAssemblyInfoService assemblyInfoService, IHelpService helpService, IFileSystemService fileSystemService, ISessionService sessionService, IDialogService dialogService, INotificationService notificationService)
@@ -138,6 +151,8 @@ namespace TelneVia.UFM02Dashboard.ViewModels
         {
             base.OnDeviceChanged(sender, e);
             SetDefaultStoreDataFileCommand.RaiseCanExecuteChangedDispatched();
+            LoadConfigCommand.RaiseCanExecuteChangedDispatched();
+            LoadConfigBrowseCommand.RaiseCanExecuteChangedDispatched();
             // Raises a change for a DeviceStatus member name on this object, so only bindings to
             // that name on this view model refresh.
             OnPropertyChanged(nameof(DeviceStatus.FDB_FLOW_LPH));
@@ -186,6 +201,26 @@ namespace TelneVia.UFM02Dashboard.ViewModels
                     Log.Exception(e);
                 }
             }
+        }
+
+        /// <summary>
+        /// An empty path (nothing selected, or the dialog cancelled) loads nothing; only a file
+        /// that loaded joins the recent list.
+        /// </summary>
+        private void ExecuteLoadConfigCommand(string filePath)
+        {
+            if (DeviceInterface != null && !string.IsNullOrEmpty(filePath))
+            {
+                if (SessionService.LoadConfig(DeviceInterface, filePath) == true)
+                {
+                    FileSystemService.AddRecentConfigurationFile(filePath);
+                }
+            }
+        }
+
+        private void ExecuteLoadConfigBrowseCommand()
+        {
+            ExecuteLoadConfigCommand(DialogService.OpenFile(Strings.DialogLoadConfigTitle, Strings.DialogLoadConfigFilter));
         }
 
         #endregion Private Methods

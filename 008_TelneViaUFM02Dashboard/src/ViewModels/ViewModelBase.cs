@@ -4,7 +4,6 @@ using TelviTia.Common.Utilities;
 using TelviTia.Data;
 using TelviTia.Shepherd.Config;
 using TelneVia.Common.Commands;
-using TelneVia.Common.IO;
 using TelneVia.Common.Services.Interfaces;
 using TelneVia.UFM02Dashboard.Models;
 using TelneVia.UFM02Dashboard.Services.Interfaces;

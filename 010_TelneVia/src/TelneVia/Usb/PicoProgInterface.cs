@@ -197,6 +197,8 @@ namespace TelneVia.Usb
 
     public enum IoInterfaceType : byte
     {
+      Disconnected = 0x00,
+      UnsupportedUsb = 0xFE,
       UNKNOWN = 0xFF,
       I2C = 0xF1,
       SPI = 0xF0
@@ -204,6 +206,7 @@ namespace TelneVia.Usb
 
     public enum PicoProgInterfaceType
     {
+      None = -1,
       PicoProgDummy,
       PicoProg,
       PicoProgLite
