@@ -19,5 +19,7 @@ namespace System.Runtime.CompilerServices
         /// </summary>
         public RefSafetyRulesAttribute(int version)
             => this.Version = version;
+
+        public readonly int Version;
     }
 }
