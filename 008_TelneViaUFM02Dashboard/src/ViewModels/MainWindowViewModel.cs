@@ -9,7 +9,6 @@ using TelneVia.UFM02Dashboard.ViewModels.Interfaces;
 using TelviTia.Common.Utilities;
 using TelviTia.Data;
 using TelviTia.Shepherd.Logging;
-using TelviTia.Shepherd.Utilities;
 using TelneVia.Usb;
 using TelneVia.Common.Localization;
 using TelneVia.UFM02Dashboard.Localization;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Data;
 using TelviTia.Data;
 using TelviTia.Shepherd.Logging;
-using TelviTia.Shepherd.Utilities;
 using TelneVia.Common.Commands;
 using TelneVia.Common.Services.Interfaces;
 using TelneVia.Usb;
