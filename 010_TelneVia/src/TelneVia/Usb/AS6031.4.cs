@@ -422,7 +422,11 @@ namespace TelneVia.Usb
             CR_TRIM1 = 0xCC,
             CR_TRIM2 = 0xCD,
             CR_TRIM3 = 0xCE,
-            CR_NOT_USED = 0xCF
+            CR_NOT_USED = 0xCF,
+            /// <summary>
+            /// The service word in the unused slot: result buffer clears, SHR access and IRQ_FLAG clear.
+            /// </summary>
+            CR_ARITH = 0xCF
         }
 
         public enum SpecialHandlingRegisterAddress : ushort
@@ -436,6 +440,10 @@ namespace TelneVia.Usb
             SHR_PI_IU_TIME = 0xD6,
             SHR_PI_IU_NO = 0xD7,
             SHR_NOT_USED = 0xD8,
+            /// <summary>
+            /// The free 32-bit word in the unused slot, used to test the 32-bit access.
+            /// </summary>
+            SHR_USM_LEN = 0xD8,
             SHR_ZCD_LVL = 0xD9,
             SHR_ZCD_FHL_U = 0xDA,
             SHR_ZCD_FHL_D = 0xDB,

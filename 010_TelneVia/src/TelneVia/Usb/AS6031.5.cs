@@ -2,10 +2,6 @@ namespace TelneVia.Usb
 {
   public partial class AS6031 : Chip
   {
-    public AS6031(PicoProgInterface pp) : base(pp)
-    {
-    }
-
     public enum VoltageMeasurementRate
     {
       Disabled = 0,

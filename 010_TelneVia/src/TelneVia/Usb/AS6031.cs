@@ -14,6 +14,240 @@ namespace TelneVia.Usb
     /// </summary>
     public partial class AS6031 : Chip
     {
+        #region Chip Core
+
+        private SystemStatus _status;
+        private double _hcc;
+        private double _vccVoltage;
+        private uint _serialNumber;
+        private Thread MeasurementThread;
+        private volatile bool MeasurementThreadContinueWork;
+        private MCMSync SyncLoggerToTaskSequencer = MCMSync.Disabled;
+
+        /// <summary>
+        /// Raised by the measurement thread after each update cycle that brought new results.
+        /// </summary>
+        public event Action TSQ_FNS;
+        /// <summary>
+        /// Raised when a measurement update finds that the chip no longer answers.
+        /// </summary>
+        public event Action Disconnected;
+
+        public ConfigurationRegisterMemory ConfigurationRegister { get; private set; }
+        public SpecialHandlingRegisterMemory SpecialHandlingRegister { get; private set; }
+        public StatusResultRegisterMemory StatusResultRegister { get; private set; }
+        public FrontendDataBufferMemoryTOF FrontendDataBufferTOF { get; private set; }
+        public FrontendDataBufferMemoryTM2W FrontendDataBufferTM2W { get; private set; }
+        public FrontendDataBufferMemoryTM4W FrontendDataBufferTM4W { get; private set; }
+        public FrontendDataBufferMemoryAM FrontendDataBufferAM { get; private set; }
+        /// <summary>
+        /// Free chip words (DWord items) that the user watches; saved with a session.
+        /// </summary>
+        public Memory.MemoryGroup CustomMemoryMonitor { get; private set; }
+        /// <summary>
+        /// The CustomFlagsRegister items that back CustomFlagsFacade.
+        /// </summary>
+        public Memory.MemoryGroup CustomFlagsMemoryMonitor { get; private set; }
+        public CustomFlagsObservableCollection CustomFlagsFacade { get; set; }
+        public FirmwareMemory Firmware { get; private set; } = new FirmwareMemory();
+        public MeasurementLogger Logger { get; private set; } = new MeasurementLogger();
+
+        /// <summary>
+        /// The system status byte of the last ReloadSystemStatus.
+        /// </summary>
+        public SystemStatus Status { get { return _status; } private set { SetProperty(ref _status, value); } }
+        public DateTime LastReloadSystemStatus { get; private set; }
+        /// <summary>
+        /// True unless the last read SRR_MSC_STF shows the watchdog disabled.
+        /// </summary>
+        public bool WatchdogStatus { get { return !StatusResultRegister.SRR_MSC_STF.HasFlag(MiscellaneousStatusFlags.WD_DIS); } }
+        /// <summary>
+        /// The calibrated high speed clock in Hz (see <see cref="AS6031Extensions.HCCClock"/>).
+        /// </summary>
+        public double HCC { get { return _hcc; } private set { SetProperty(ref _hcc, value); } }
+        /// <summary>
+        /// The supply voltage in mV of the last ReloadVCCVoltage.
+        /// </summary>
+        public double VCCVoltage { get { return _vccVoltage; } private set { SetProperty(ref _vccVoltage, value); } }
+        /// <summary>
+        /// The chip's identification word (SRR_UFC_CORE_ID) of the last ReloadSerialNumber.
+        /// </summary>
+        public uint SerialNumber { get { return _serialNumber; } private set { SetProperty(ref _serialNumber, value); } }
+        public bool IsDummy { get { return pp.Type == PicoProgInterface.PicoProgInterfaceType.PicoProgDummy; } }
+        public bool MeasurementIsRunning { get; private set; }
+        /// <summary>
+        /// The nominal high speed oscillator frequency in Hz that GuessHCO derives from HCC.
+        /// </summary>
+        public uint GuessedHSOFrequnecy { get; private set; } = 4000000u;
+        /// <summary>
+        /// The number of hits summed up in FDB_US_TOF_SUM_OF_ALL_*, read from CR_USM_TOF by SetupMeasurement.
+        /// </summary>
+        public byte TOF_HIT_SUM_NO { get; private set; } = 1;
+        /// <summary>
+        /// The number of results the calculated values are averaged over, and the number their
+        /// standard deviation is taken over.
+        /// </summary>
+        public int N_AVRG { get; set; } = 10;
+        public int N_DEV { get; set; } = 10;
+        /// <summary>
+        /// The calibrated high speed clock period in s, 0 while HCC is unknown.
+        /// </summary>
+        public double HSCPeriod { get { return HCC > 0 ? 1.0 / HCC : 0; } }
+        /// <summary>
+        /// The nominal high speed clock period in s.
+        /// </summary>
+        public double HSCIdealPeriod { get { return 1.0 / GuessedHSOFrequnecy; } }
+        /// <summary>
+        /// If true the calculated display values use HSCPeriod, else HSCIdealPeriod.
+        /// </summary>
+        public bool ApplyCalibratedClockPeriodToCalculatedDisplayValues { get; set; }
+
+        public AS6031(PicoProgInterface pp) : base(pp)
+        {
+            ConfigurationRegister = new ConfigurationRegisterMemory(this);
+            SpecialHandlingRegister = new SpecialHandlingRegisterMemory(this);
+            StatusResultRegister = new StatusResultRegisterMemory(this);
+            FrontendDataBufferTOF = new FrontendDataBufferMemoryTOF(this);
+            FrontendDataBufferTM2W = new FrontendDataBufferMemoryTM2W(this);
+            FrontendDataBufferTM4W = new FrontendDataBufferMemoryTM4W(this);
+            FrontendDataBufferAM = new FrontendDataBufferMemoryAM(this);
+            CustomMemoryMonitor = new Memory.MemoryGroup(this);
+            CustomFlagsMemoryMonitor = new Memory.MemoryGroup(this);
+            CustomFlagsFacade = new CustomFlagsObservableCollection(CustomFlagsMemoryMonitor);
+        }
+
+        /// <summary>
+        /// Reads the chip type and loads the configuration, special handling and status/result
+        /// registers and the system status from the chip.
+        /// </summary>
+        public void Init()
+        {
+            ChipType = pp.GetChipType();
+            ConfigurationRegister.Reload();
+            SpecialHandlingRegister.Reload();
+            StatusResultRegister.Reload();
+            ReloadSystemStatus();
+            GuessHCO();
+        }
+
+        /// <summary>
+        /// Reads len bytes from the register/RAM word address on (RC_RAA_RD).
+        /// </summary>
+        public byte[] Read(ushort address, ushort len)
+        {
+            return pp.Read((ushort)RemoteCommand.RC_RAA_RD, address, len);
+        }
+
+        public byte[] Read<T>(T address, int len)
+        {
+            return Read(Convert.ToUInt16(address), (ushort)len);
+        }
+
+        /// <summary>
+        /// Writes data to the register/RAM word address on (RC_RAA_WR); len 0xFFFF writes all of data.
+        /// </summary>
+        public void Write<T>(T address, byte[] data, ushort len = 0xFFFF)
+        {
+            pp.Write((ushort)RemoteCommand.RC_RAA_WR, Convert.ToUInt16(address), data, len);
+        }
+
+        /// <summary>
+        /// The 4 bytes of a uint, an int or an enum value, most significant byte first, the order
+        /// in which Extensions.ToUInt32 reads them back.
+        /// </summary>
+        public static byte[] ToByteParam(object o)
+        {
+            byte[] ret = BitConverter.GetBytes(o is int ? (uint)(int)o : Convert.ToUInt32(o));
+            if (BitConverter.IsLittleEndian)
+                Array.Reverse(ret);
+            return ret;
+        }
+
+        /// <summary>
+        /// Sends a remote command opcode, with the optional index and parameter bytes, and gives
+        /// the chip timeout ms to carry it out.
+        /// </summary>
+        public void Invoke(RemoteCommand command, object index = null, object param = null, int timeout = 0)
+        {
+            byte[] data = param == null ? null : ToByteParam(param);
+            pp.Write((ushort)command, index, data, (ushort)(data == null ? 0 : data.Length));
+            if (timeout > 0) pp.Sleep(timeout);
+        }
+
+        /// <summary>
+        /// Writes the executables to SHR_EXC and gives the chip timeout ms to carry them out.
+        /// </summary>
+        public void Invoke(ExecutableParams param, int timeout)
+        {
+            Write(SpecialHandlingRegisterAddress.SHR_EXC, ToByteParam(param));
+            if (timeout > 0) pp.Sleep(timeout);
+        }
+
+        /// <summary>
+        /// Requests the measure tasks (RC_MT_REQ followed by the task byte) and gives the chip
+        /// timeout ms to carry them out.
+        /// </summary>
+        public void Invoke(MeasureTaskRequestParams param, int timeout = 0)
+        {
+            pp.Write((ushort)RemoteCommand.RC_MT_REQ, (byte)param, null, 0);
+            if (timeout > 0) pp.Sleep(timeout);
+        }
+
+        /// <summary>
+        /// Reads the system status byte (RC_RD_STATUS).
+        /// </summary>
+        public SystemStatus ReloadSystemStatus()
+        {
+            Status = (SystemStatus)pp.Read((ushort)RemoteCommand.RC_RD_STATUS, null, 1)[0];
+            LastReloadSystemStatus = DateTime.Now;
+            return Status;
+        }
+
+        public uint ReloadSerialNumber()
+        {
+            SerialNumber = Read(StatusResultRegisterAddress.SRR_UFC_CORE_ID, 4).ToUInt32();
+            return SerialNumber;
+        }
+
+        /// <summary>
+        /// Reloads the volume pulses of the pulse interface (SHR_PI_NPULSE).
+        /// </summary>
+        public void ReloadVolume()
+        {
+            SpecialHandlingRegister.SHR_PI_NPULSE = Read(SpecialHandlingRegisterAddress.SHR_PI_NPULSE, 4).ToInt32();
+        }
+
+        /// <summary>
+        /// Reads the frontend data buffer once and decodes the TOF and temperature results that the
+        /// frontend status flags mark as updated, the way a measurement update does.
+        /// </summary>
+        public void ReloadFlowAndTemp()
+        {
+            StatusResultRegister.PartialReload();
+            byte[] data = Read(FrontendDataBufferAddressTOF.FDB_US_TOF_SUM_OF_ALL_U, 112);
+            FrontendProcessingStatusFlags fep = StatusResultRegister.SRR_FEP_STF;
+            if ((fep & (FrontendProcessingStatusFlags.US_U_UPD | FrontendProcessingStatusFlags.US_D_UPD | FrontendProcessingStatusFlags.US_TOF_UPD)) != 0)
+            {
+                FrontendDataBufferTOF.Read(data);
+            }
+            if (fep.HasFlag(FrontendProcessingStatusFlags.TM_UPD))
+            {
+                FrontendDataBufferTM2W.Read(data);
+                if (ConfigurationRegister.TM_MODE == TemperatureMeasurementMode.T4WireP1 || ConfigurationRegister.TM_MODE == TemperatureMeasurementMode.T4WireP2)
+                    FrontendDataBufferTM4W.Read(data);
+            }
+        }
+
+        /// <summary>
+        /// The first line of a legacy assembler include: places the following 'equal' words at label.
+        /// </summary>
+        private string GenLegacyHexHead(string label)
+        {
+            return string.Format("org {0}\t; {1} {2:yyyy-MM-dd HH:mm:ss}\n", label, ChipType, DateTime.Now);
+        }
+
+        #endregion
+
         #region Additional Chip Controls
 
         public void SaveConfigAsLegacyCfg(string path)
@@ -247,17 +481,17 @@ namespace TelneVia.Usb
             // interrupt and runs RAA, while other variants enable MCM with a longer 20 ms timeout.
             if (ChipType == ChipTypes.AS6031_001)
             {
-                Invoke(RemoteCommand.IR_CLR, timeout: 10);
-                Invoke(RemoteCommand.PT_RUN, timeout: 10);
-                Invoke(RemoteCommand.TS_RUN, timeout: 10);
-                Invoke(RemoteCommand.RAA_RUN, timeout: 10);
+                Invoke(RemoteCommand.RC_IF_CLR, timeout: 10);
+                Invoke(RemoteCommand.RC_MCT_ON, timeout: 10);
+                Invoke(RemoteCommand.RC_TSC_CLR, timeout: 10);
+                Invoke(RemoteCommand.RC_BM_RLS, timeout: 10);
             }
             else
             {
-                Invoke(RemoteCommand.TS_RUN, timeout: 10);
-                Invoke(RemoteCommand.EN_MCM, timeout: 20);
-                Invoke(RemoteCommand.MEAS_RUN, timeout: 10);
-                Invoke(RemoteCommand.PT_RUN, timeout: 10);
+                Invoke(RemoteCommand.RC_TSC_CLR, timeout: 10);
+                Invoke(RemoteCommand.RC_MCT_ON, timeout: 20);
+                Invoke(RemoteCommand.RC_RF_CLR, timeout: 10);
+                Invoke(RemoteCommand.RC_MCT_ON, timeout: 10);
             }
 
             pp.EnableReadMode();
@@ -360,13 +594,13 @@ namespace TelneVia.Usb
                 }
             }
 
-            Invoke(RemoteCommand.IR_CLR, timeout: 10);
-            Invoke(RemoteCommand.PT_CLR, timeout: 10);
+            Invoke(RemoteCommand.RC_IF_CLR, timeout: 10);
+            Invoke(RemoteCommand.RC_MCT_OFF, timeout: 10);
 
             pp.DisableReadMode();
 
             // in case its busy
-            Invoke(RemoteCommand.RAA_RUN, timeout: 10);
+            Invoke(RemoteCommand.RC_BM_RLS, timeout: 10);
             // reload any read only results
             StatusResultRegister.Reload();
 
@@ -384,7 +618,7 @@ namespace TelneVia.Usb
         public void DisableWatchdog()
         {
             ConfigurationRegister.CR_WD_DIS = Watchdog.WatchdogDisable;
-            ConfigurationRegister.Commit(ConfigurationRegisterAddress.CR_WD_SEL);
+            ConfigurationRegister.Commit(ConfigurationRegisterAddress.CR_WD_DIS);
             StatusResultRegister.SRR_MSC_STF = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_MSC_STF, 4).ToEnum<MiscellaneousStatusFlags>(0);
         }
         /// <summary>
@@ -397,7 +631,7 @@ namespace TelneVia.Usb
         public void EnableWatchdog()
         {
             ConfigurationRegister.CR_WD_DIS = Watchdog.WatchdogEnable;
-            ConfigurationRegister.Commit(ConfigurationRegisterAddress.CR_WD_SEL);
+            ConfigurationRegister.Commit(ConfigurationRegisterAddress.CR_WD_DIS);
             StatusResultRegister.SRR_MSC_STF = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_MSC_STF, 4).ToEnum<MiscellaneousStatusFlags>(0);
         }
         /// <summary>
@@ -405,13 +639,13 @@ namespace TelneVia.Usb
         /// </summary>
         public void SystemReset()
         {
-            Invoke(RemoteCommand.IR_CLR);
-            Invoke(RemoteCommand.RST_BY_INT);
+            Invoke(RemoteCommand.RC_IF_CLR);
+            Invoke(RemoteCommand.RC_SYS_RST);
 
             // The interrupt and error flags are cleared after the reset, then RAA is restarted and
             // given 100 ms before the watchdog state is restored.
             Invoke(ExecutableParams.IF_CLR | ExecutableParams.EF_CLR, 10);
-            Invoke(RemoteCommand.RAA_RUN);
+            Invoke(RemoteCommand.RC_BM_RLS);
             pp.Sleep(100);
             if (!WatchdogStatus)
             {
@@ -435,7 +669,7 @@ namespace TelneVia.Usb
         /// <returns>True if access was ok, false otherwise (timeout eg.).</returns>
         public bool TestCommunication()
         {
-            Invoke(RemoteCommand.IR_CLR);
+            Invoke(RemoteCommand.RC_IF_CLR);
             byte[] testData = { 0xA5, 0xB5, 0xC5, 0xD5 };
             byte[] readData;
             // The current register value is saved first and written back afterwards, so the test
@@ -447,7 +681,7 @@ namespace TelneVia.Usb
             bool ok = testData.SequenceEqual(readData);
 
             Write((ushort)SpecialHandlingRegisterAddress.SHR_USM_LEN, currentData);
-            Invoke(RemoteCommand.RAA_RUN);
+            Invoke(RemoteCommand.RC_BM_RLS);
 
             return ok;
         }
@@ -457,7 +691,7 @@ namespace TelneVia.Usb
         /// <returns></returns>
         public double CalibrateHSC()
         {
-            Invoke(MeasureTaskRequestParams.TM, timeout: 100);
+            Invoke(MeasureTaskRequestParams.EC_MT_REQ_TM, timeout: 100);
             StatusResultRegister.SRR_HCC_VAL = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_HCC_VAL, 4).ToUInt32();
             HCC = StatusResultRegister.SRR_HCC_VAL.HCCClock();
 
@@ -528,8 +762,8 @@ namespace TelneVia.Usb
         /// </summary>
         public double ReloadVCCVoltage()
         {
-            Invoke(MeasureTaskRequestParams.VBAT, timeout: 100);
-            uint data = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_UIB_VAL, 4).ToUInt32();
+            Invoke(MeasureTaskRequestParams.EC_MT_REQ_VCC, timeout: 100);
+            uint data = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_VCC_VAL, 4).ToUInt32();
             VCCVoltage = data.VCCVoltage();
 
             return VCCVoltage;
@@ -546,15 +780,15 @@ namespace TelneVia.Usb
         /// </summary>
         public void ClearSystemStatusResetFlag()
         {
-            Invoke(RemoteCommand.MEAS_RUN, timeout: 0);
+            Invoke(RemoteCommand.RC_RF_CLR, timeout: 0);
         }
         /// <summary>
         /// Releases the complete system from remote request.
         /// </summary>
         public void RemoteControlSystemInit()
         {
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REL_CODE, ToByteParam(RemoteControlReleaseCodes.RC_RLS_2_SYSTEM));
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.SYS_INIT));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC_RLS, ToByteParam(RemoteControlReleaseCodes.RC_RLS_2_SYSTEM));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.SYS_INIT));
         }
         /// <summary>
         /// Executes a remote reset to all configuration registers and the
@@ -567,8 +801,8 @@ namespace TelneVia.Usb
         /// </remarks>
         public void RemoteControlSystemReset()
         {
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REL_CODE, ToByteParam(RemoteControlReleaseCodes.RC_RLS_2_SYSTEM));
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.SYS_RST));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC_RLS, ToByteParam(RemoteControlReleaseCodes.RC_RLS_2_SYSTEM));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.SYS_RST));
         }
 
         private bool PollFlag<T>(ref T flag, Enum target, Action updateAction = null , int numberOfTries = 3, int delay = 10) where T : Enum
@@ -842,8 +1076,8 @@ namespace TelneVia.Usb
         /// </summary>
         public void RecallFirmwareData()
         {
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REL_CODE, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE));
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.FWD_RECALL));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC_RLS, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.FWD_RECALL));
         }
 
         /// <summary>
@@ -851,8 +1085,8 @@ namespace TelneVia.Usb
         /// </summary>
         public void RecallFirmwareCode()
         {
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REL_CODE, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE));
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.FWC_RECALL));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC_RLS, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.FWC_RECALL));
         }
         
         public uint CalcFirmwareChecksum(byte[] data)
@@ -870,13 +1104,13 @@ namespace TelneVia.Usb
         private void PrepareFirmwareProcedure()
         {
             // Set FWU_SET to a value smaller or equal to the memory range of the firmware update memory. Make sure that all other FWU_* configuration fields are matching
-            Invoke(RemoteCommand.RST_BY_INT, timeout: 1);
+            Invoke(RemoteCommand.RC_SYS_RST, timeout: 1);
 
             ConfigurationRegister.IsDirty = true;
             SpecialHandlingRegister.IsDirty = true;
 
             // Additionally there may be better safe to stop the internal measurement first before doing chance to the setup.
-            Invoke(RemoteCommand.IR_CLR);
+            Invoke(RemoteCommand.RC_IF_CLR);
             // Furthermore we have to disable the watchdog
             DisableWatchdog();
 
@@ -885,13 +1119,13 @@ namespace TelneVia.Usb
             // Stop USM measurement by command/abort a running measurement
             Write((ushort)ConfigurationRegisterAddress.CR_MRG_TS, ToByteParam(4096));
             // Clear RAA_BUSY Flag only (service)
-            Invoke(RemoteCommand.RAA_CLR, timeout: 1);
+            Invoke(RemoteCommand.RC_BM_REQ, timeout: 1);
             // The default value of MeasureTaskRequestParams sends an empty measure-task request.
             Invoke(default(MeasureTaskRequestParams), timeout: 1);
             // Clear all system flags (service)
             Invoke(ExecutableParams.IF_CLR | ExecutableParams.EF_CLR | ExecutableParams.FES_CLR, 10);
             // Clear update firmware source flags (service)
-            Invoke(RemoteCommand.MEAS_RUN);
+            Invoke(RemoteCommand.RC_RF_CLR);
             // Enable TRANS & CHKSUM FNS interrupt
             Write((ushort)ConfigurationRegisterAddress.CR_IEH, ToByteParam(
                 InterruptErrorhandlingFlags.EF_EN_NVM_FWCU_ERR
@@ -901,7 +1135,7 @@ namespace TelneVia.Usb
                 | InterruptErrorhandlingFlags.IRQ_EN_TRANS_FNS
                 | InterruptErrorhandlingFlags.IRQ_EN_CHKSUM_FNS
                 ));
-            Invoke(RemoteCommand.RAA_RUN);
+            Invoke(RemoteCommand.RC_BM_RLS);
         }
         
         /// <summary>
@@ -1005,24 +1239,24 @@ namespace TelneVia.Usb
             }
 
             // fine tune data
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REL_CODE, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE), 65535);
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC_RLS, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE), 65535);
 
             // determine type of request
             if (withLock)
             {
-                Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.FW_STORE_LOCK), 65535);
+                Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.FW_STORE_LOCK), 65535);
             }
             else if (data == null)
             {
-                Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.FWC_STORE), 65535);
+                Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.FWC_STORE), 65535);
             }
             else if (code == null)
             {
-                Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.FWD_STORE), 65535);
+                Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.FWD_STORE), 65535);
             }
             else
             {
-                Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.FW_STORE_ALL), 65535);
+                Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.FW_STORE_ALL), 65535);
             }
 
             // request data
@@ -1045,15 +1279,42 @@ namespace TelneVia.Usb
         {
             PrepareFirmwareProcedure();
             // fine tune data
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REL_CODE, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC_RLS, ToByteParam(RemoteControlReleaseCodes.RC_RLS_1_FIRMWARE));
 
             // issue erease command
-            Write((ushort)SpecialHandlingRegisterAddress.SHR_REM_CTR, ToByteParam(RemoteControl.FW_ERASE));
+            Write((ushort)SpecialHandlingRegisterAddress.SHR_RC, ToByteParam(RemoteControl.FW_ERASE));
 
             // Zero is passed as the expected checksum for both parts, which is the result an
             // erased area should give.
             return TestFirmwareChecksumInternal(0u, 0u);
 
+        }
+
+        /// <summary>
+        /// Lets the chip check its firmware areas against the checksums stored in firmware data
+        /// words 0 and 1 (RC_FW_CHKSUM), and compares those stored checksums with the ones written,
+        /// where one was written (not 0).
+        /// </summary>
+        private FirmwareChecksumTestResult TestFirmwareChecksumInternal(uint codeChecksum, uint dataChecksum)
+        {
+            FirmwareChecksumTestResult ret = FirmwareChecksumTestResult.OK;
+
+            Invoke(ExecutableParams.IF_CLR, 1);
+            Invoke(RemoteCommand.RC_FW_CHKSUM);
+            if (!PollFlag(ref StatusResultRegister._SRR_IRQ_FLAG, InterruptFlags.CHKSUM_FNS, StatusResultRegister.Reload))
+            {
+                throw new TelneViaUsbException(TelneViaUsbException.ErrorCode.COMMUNICATION_FALIED_FIRMWARE_TRANSACTION_FAILED);
+            }
+
+            GeneralPurposeOut gpo = Read(SpecialHandlingRegisterAddress.SHR_GPO, 4).ToEnum<GeneralPurposeOut>(0);
+            if (gpo.HasFlag(GeneralPurposeOut.FWCU_CS_ERR)) ret |= FirmwareChecksumTestResult.FWCU_CS_ERR;
+            if (gpo.HasFlag(GeneralPurposeOut.FWDU_CS_ERR)) ret |= FirmwareChecksumTestResult.FWDU_CS_ERR;
+
+            byte[] stored = pp.Read((ushort)RemoteCommand.RC_FWD_RD, 0, 8);
+            if (codeChecksum != 0 && stored.ToUInt32(0) != codeChecksum) ret |= FirmwareChecksumTestResult.CODE_CHECKSUM_MISMATCH;
+            if (dataChecksum != 0 && stored.ToUInt32(4) != dataChecksum) ret |= FirmwareChecksumTestResult.DATA_CHECKSUM_MISMATCH;
+
+            return ret;
         }
 
         #endregion

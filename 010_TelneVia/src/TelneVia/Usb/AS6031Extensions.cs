@@ -31,5 +31,22 @@ namespace TelneVia.Usb
             return VerifyConfiguration(i, (ushort)address);
         }
 
+        /// <summary>
+        /// The high speed clock in Hz from SRR_HCC_VAL: the time of 4 low speed clock periods
+        /// (4 / 32768 Hz) in high speed clock periods with 16 fractional bits, e.g. 0x01E84800 gives 4 MHz.
+        /// </summary>
+        public static double HCCClock(this UInt32 i)
+        {
+            return i / 65536.0 * 32768.0 / 4.0;
+        }
+
+        /// <summary>
+        /// The supply voltage in mV from SRR_VCC_VAL: 2100 mV plus 25 mV per step of its bits 5..0.
+        /// </summary>
+        public static double VCCVoltage(this UInt32 i)
+        {
+            return 2100 + 25 * i.GetBitRange(5, 0);
+        }
+
     }
 }

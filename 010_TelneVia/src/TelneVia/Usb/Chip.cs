@@ -10,6 +10,13 @@ namespace TelneVia.Usb
         AS6031,AS6040,
         UNKNOWN = -1
     }
+    /// <summary>
+    /// Chip variants by their ChipType; the AS6031_001 is the AS6031.
+    /// </summary>
+    public static class ChipTypes
+    {
+        public const ChipType AS6031_001 = ChipType.AS6031;
+    }
     public class Chip : ConnectableBindableBase
     {
         /// <summary>

@@ -65,7 +65,7 @@ namespace TelneVia.Usb
             {
                 // Raises a Value change whenever interpretAs changes, since the shown value
                 // depends on both.
-                Connect("Value", "interpretAs");
+                Connect("Value", "InterpretAs");
             }
         }
 

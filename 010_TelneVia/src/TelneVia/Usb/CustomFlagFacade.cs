@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TelviTia.Data;
 
 namespace TelneVia.Usb
 {
@@ -208,7 +209,7 @@ namespace TelneVia.Usb
                 {
                     memoryGroup.Remove(register);
                 }
-                SetProperty(ref register, null);
+                SetProperty(ref register, null, nameof(register));
             }
 
             private void connectRegister(ushort address)
@@ -249,7 +250,7 @@ namespace TelneVia.Usb
                     Connect("RegisterName", reg, "Name");
                     Connect("RegisterDisplayName", reg, "DisplayName");
                     Connect("RegisterAddress", reg, "Address");
-                    SetProperty(ref register, reg);
+                    SetProperty(ref register, reg, nameof(register));
                 }
             }
 
@@ -268,7 +269,7 @@ namespace TelneVia.Usb
                 {
                     register.RemoveFlag(flag);
                 }
-                SetProperty(ref flag, null);
+                SetProperty(ref flag, null, nameof(flag));
             }
 
             private void connectFlag(ushort number)
@@ -303,7 +304,7 @@ namespace TelneVia.Usb
                 Connect("DisplayName", newFlag, "DisplayName");
                 Connect("InterpretAs", newFlag, "InterpretAs");
                 Connect("Value", newFlag, "Value");
-                SetProperty(ref flag, newFlag);
+                SetProperty(ref flag, newFlag, nameof(flag));
             }
         }
 

@@ -19,6 +19,10 @@ namespace TelneVia.Usb
             /// </summary>
             internal int referenceCount = 1;
             public List<CustomFlag> Flags = new List<CustomFlag>();
+            /// <summary>
+            /// The register word as last read; GenData writes it back.
+            /// </summary>
+            private uint word;
 
             public CustomFlagsRegister() : base(null, 0xFFFF, 4)
             {
@@ -93,11 +97,19 @@ namespace TelneVia.Usb
             internal override void Read(byte[] data)
             {
                 var value = data.ToUInt32();
+                word = value;
 
                 // Updates each flag's bit from the raw word; bit 0 is the least significant bit.
                 foreach (var flag in Flags)
                     if (flag.Number < 32)
                         flag.Value = value.GetBitRange(flag.Number, flag.Number) != 0;
+            }
+
+            internal override byte[] GenData()
+            {
+                byte[] data = new byte[length];
+                data.InsertBytes(word);
+                return data;
             }
         }
     }

@@ -129,7 +129,7 @@ namespace TelneVia.Usb
             /// Covers the 16 status and result registers from SRR_IRQ_FLAG (0xE0) to SRR_NOT_USED2
             /// (0xEF), 4 bytes each, so 64 bytes in all.
             /// </summary>
-            internal StatusResultRegisterMemory(AS6031 device) : base(device: device, offset: (uint)StatusResultRegisterAddress.SRR_IRQ_FLAG, length: 64)
+            internal StatusResultRegisterMemory(AS6031 device) : base(device: device, address: (ushort)StatusResultRegisterAddress.SRR_IRQ_FLAG, len: 64)
             { }
 
             /// <summary>
