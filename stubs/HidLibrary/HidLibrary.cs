@@ -1,6 +1,9 @@
-// Stand-in for the HidLibrary package, which is not served here: the members that HidLite calls.
+// Stand-in for the HidLibrary package, which is not served here: the members that HidLite calls,
+// over the simulated PicoProg Lite adapters on SimulatedBus (simulated hardware).
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using SimulatedHardware;
 
 namespace HidLibrary
 {
@@ -8,32 +11,97 @@ namespace HidLibrary
   {
     public static IEnumerable<HidDevice> Enumerate(int vendorId, params int[] productIds)
     {
-      return Enumerable.Empty<HidDevice>();
+      return SimulatedBus.Attached<SimulatedPicoProgLite>()
+        .Where(a => vendorId == SimulatedPicoProgLite.VendorId && productIds.Contains(SimulatedPicoProgLite.ProductId))
+        .Select(a => new HidDevice(a))
+        .ToList();
     }
   }
 
-  public abstract class HidDevice
+  /// <summary>
+  /// A handle to a simulated PicoProg Lite. Reports carry the report id at [0]. The handle dies
+  /// when the adapter leaves the bus.
+  /// </summary>
+  public class HidDevice
   {
-    public abstract string DevicePath { get; }
+    private readonly SimulatedPicoProgLite adapter;
 
-    public abstract bool IsOpen { get; }
+    private object connection;
 
-    public abstract HidDeviceCapabilities Capabilities { get; }
+    internal HidDevice(SimulatedPicoProgLite adapter)
+    {
+      this.adapter = adapter;
+      DevicePath = adapter.DevicePath;
+      Capabilities = new HidDeviceCapabilities(unchecked((short) SimulatedPicoProgLite.UsagePage));
+    }
 
-    public abstract void OpenDevice();
+    public string DevicePath { get; }
 
-    public abstract void CloseDevice();
+    public bool IsOpen => connection != null && connection == SimulatedBus.Connection(adapter);
 
-    public abstract HidDeviceData Read(int timeout);
+    public HidDeviceCapabilities Capabilities { get; }
 
-    public abstract bool Write(byte[] data);
+    /// <summary>
+    /// A new handle starts with no pending input.
+    /// </summary>
+    public void OpenDevice()
+    {
+      connection = SimulatedBus.Connection(adapter);
+      if (connection != null)
+      {
+        adapter.ClearInput();
+      }
+    }
 
-    public abstract bool ReadSerialNumber(out byte[] data);
+    public void CloseDevice()
+    {
+      connection = null;
+    }
+
+    /// <summary>
+    /// Waits up to timeout ms for an input report.
+    /// </summary>
+    public HidDeviceData Read(int timeout)
+    {
+      if (!IsOpen)
+      {
+        return new HidDeviceData(null, HidDeviceData.ReadStatus.NotConnected);
+      }
+
+      var report = adapter.Read(timeout);
+      return report == null
+        ? new HidDeviceData(null, HidDeviceData.ReadStatus.WaitTimedOut)
+        : new HidDeviceData(new byte[] {0}.Concat(report).ToArray(), HidDeviceData.ReadStatus.Success);
+    }
+
+    public bool Write(byte[] data)
+    {
+      if (!IsOpen)
+      {
+        return false;
+      }
+
+      var report = new byte[SimulatedPicoProgLite.ReportLength];
+      System.Array.Copy(data, 1, report, 0, System.Math.Min(report.Length, data.Length - 1));
+      adapter.Write(report);
+      return true;
+    }
+
+    public bool ReadSerialNumber(out byte[] data)
+    {
+      data = Encoding.Unicode.GetBytes(adapter.SerialNumber);
+      return true;
+    }
   }
 
   public class HidDeviceCapabilities
   {
-    public short UsagePage { get; set; }
+    public short UsagePage { get; }
+
+    internal HidDeviceCapabilities(short usagePage)
+    {
+      UsagePage = usagePage;
+    }
   }
 
   public class HidDeviceData

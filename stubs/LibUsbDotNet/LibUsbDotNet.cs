@@ -1,29 +1,104 @@
-// Stand-in for the LibUsbDotNet package, which is not served here: the members that 010 calls.
-using System.Collections.Generic;
+// Stand-in for the LibUsbDotNet package, which is not served here: the members that 010 calls,
+// over the simulated PicoProg adapters on SimulatedBus (simulated hardware).
+using System.Linq;
 using LibUsbDotNet.Main;
+using SimulatedHardware;
 
 namespace LibUsbDotNet
 {
-  public abstract class UsbDevice
+  /// <summary>
+  /// A handle to a simulated PicoProg. It dies when the adapter leaves the bus, so a transfer on a
+  /// removed or re-enumerated adapter fails.
+  /// </summary>
+  public class UsbDevice
   {
-    public static UsbRegDeviceList AllDevices => new UsbRegDeviceList();
+    private readonly SimulatedPicoProg adapter;
 
-    public abstract string DevicePath { get; }
+    private object connection;
 
-    public abstract bool IsOpen { get; }
+    internal UsbDevice(SimulatedPicoProg adapter)
+    {
+      this.adapter = adapter;
+      DevicePath = adapter.DevicePath;
+    }
 
-    public abstract bool Open();
+    public static UsbRegDeviceList AllDevices
+    {
+      get
+      {
+        var list = new UsbRegDeviceList();
+        list.AddRange(SimulatedBus.Attached<SimulatedPicoProg>().Select(a => new UsbRegistry(a)));
+        return list;
+      }
+    }
 
-    public abstract bool Close();
+    public string DevicePath { get; }
 
-    public abstract bool ControlTransfer(ref UsbSetupPacket setupPacket, object buffer, int bufferLength, out int lengthTransferred);
+    public bool IsOpen => connection != null && connection == SimulatedBus.Connection(adapter);
 
-    public abstract UsbEndpointReader OpenEndpointReader(ReadEndpointID readEndpointID);
+    public bool Open()
+    {
+      connection = SimulatedBus.Connection(adapter);
+      return connection != null;
+    }
+
+    public bool Close()
+    {
+      connection = null;
+      return true;
+    }
+
+    public bool ControlTransfer(ref UsbSetupPacket setupPacket, object buffer, int bufferLength, out int lengthTransferred)
+    {
+      lengthTransferred = 0;
+      if (!IsOpen || !adapter.ControlTransfer(setupPacket, buffer as byte[] ?? new byte[0], bufferLength))
+      {
+        return false;
+      }
+
+      lengthTransferred = bufferLength;
+      return true;
+    }
+
+    public UsbEndpointReader OpenEndpointReader(ReadEndpointID readEndpointID)
+    {
+      return new UsbEndpointReader(this, adapter);
+    }
   }
 
-  public abstract class UsbEndpointReader
+  /// <summary>
+  /// The bulk stream endpoint of a simulated PicoProg.
+  /// </summary>
+  public class UsbEndpointReader
   {
-    public abstract ErrorCode Read(byte[] buffer, int timeout, out int transferLength);
+    private readonly UsbDevice device;
+
+    private readonly SimulatedPicoProg adapter;
+
+    internal UsbEndpointReader(UsbDevice device, SimulatedPicoProg adapter)
+    {
+      this.device = device;
+      this.adapter = adapter;
+    }
+
+    public ErrorCode Read(byte[] buffer, int timeout, out int transferLength)
+    {
+      transferLength = 0;
+      if (!device.IsOpen)
+      {
+        return ErrorCode.DeviceNotFound;
+      }
+
+      var frame = adapter.ReadStream(timeout);
+      if (frame == null)
+      {
+        return ErrorCode.IoTimedOut;
+      }
+
+      frame.CopyTo(buffer, 0);
+      transferLength = frame.Length;
+      return ErrorCode.None;
+    }
   }
 }
 
@@ -38,7 +113,6 @@ namespace LibUsbDotNet.Main
 
   public enum ReadEndpointID : byte
   {
-    Ep01 = 0x81,
     Ep02 = 0x82
   }
 
@@ -75,21 +149,39 @@ namespace LibUsbDotNet.Main
 
   public class UsbRegistry
   {
-    public UsbDevice Device { get; }
+    private readonly SimulatedPicoProg adapter;
 
-    public string DevicePath => Device.DevicePath;
-
-    public UsbRegistry(UsbDevice device)
+    internal UsbRegistry(SimulatedPicoProg adapter)
     {
-      Device = device;
+      this.adapter = adapter;
+      DevicePath = adapter.DevicePath;
+      ProductId = adapter.ProductId;
     }
+
+    internal ushort ProductId { get; }
+
+    /// <summary>
+    /// Opens a new handle to the device; null when it cannot be opened.
+    /// </summary>
+    public UsbDevice Device
+    {
+      get
+      {
+        var device = new UsbDevice(adapter);
+        return device.Open() ? device : null;
+      }
+    }
+
+    public string DevicePath { get; }
   }
 
-  public class UsbRegDeviceList : List<UsbRegistry>
+  public class UsbRegDeviceList : System.Collections.Generic.List<UsbRegistry>
   {
     public UsbRegDeviceList FindAll(UsbDeviceFinder finder)
     {
-      return new UsbRegDeviceList();
+      var list = new UsbRegDeviceList();
+      list.AddRange(this.Where(r => finder.Vid == SimulatedPicoProg.VendorId && finder.Pid == r.ProductId));
+      return list;
     }
   }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -7,11 +8,17 @@ namespace TelneVia.Usb
 {
   /// <summary>
   /// Keeps the list of attached devices. The first scan runs on creation; every WMI device arrival
-  /// or removal scans again. Devices that are gone are zombified and taken off the list.
+  /// or removal scans again. Devices that are gone are zombified and taken off the list; they are
+  /// kept as Zombies, so that one that comes back is revived and put on the list again.
   /// </summary>
   public abstract class DeviceManager<T> where T : DeviceProxyInterface
   {
     public ObservableCollection<T> Devices { get; private set; } = new ObservableCollection<T>();
+
+    /// <summary>
+    /// Devices taken off the list because they went away; AddNewDevices revives one that is back.
+    /// </summary>
+    protected List<T> Zombies { get; } = new List<T>();
 
     private object DeviceChangeEventSemaphore = new object();
 
@@ -28,8 +35,15 @@ namespace TelneVia.Usb
       removal.EventArrived += DeviceRemovalHandler;
       removal.Start();
 
-      // Picks up the devices already attached.
-      DeviceArrivalHandler(null, null);
+      // Picks up the devices already attached. A scan that fails here (a blank adapter before its
+      // firmware path is set) must not stop the manager; the next arrival scans again.
+      try
+      {
+        DeviceArrivalHandler(null, null);
+      }
+      catch (Exception)
+      {
+      }
     }
 
     protected abstract void AddNewDevices();
@@ -40,7 +54,18 @@ namespace TelneVia.Usb
     {
       lock (DeviceChangeEventSemaphore)
       {
-        AddNewDevices();
+        try
+        {
+          AddNewDevices();
+        }
+        finally
+        {
+          foreach (var device in Zombies.Where(d => !d.IsZombie).ToList())
+          {
+            Zombies.Remove(device);
+            Devices.Add(device);
+          }
+        }
       }
     }
 
@@ -53,6 +78,7 @@ namespace TelneVia.Usb
         {
           device.Zombify();
           Devices.Remove(device);
+          Zombies.Add(device);
         }
       }
     }

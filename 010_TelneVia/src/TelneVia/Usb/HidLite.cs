@@ -48,17 +48,18 @@ namespace TelneVia.Usb
     }
 
     /// <summary>
-    /// Returns the next report without its report id, or null when none came within timeout ms.
+    /// Returns up to len bytes of the next input report, without its report id, or null when none
+    /// is waiting. A reply longer than one report is read on with further calls.
     /// </summary>
-    public byte[] Read(int timeout)
+    public byte[] Read(int len)
     {
-      var report = device.Read(timeout);
+      var report = device.Read(0);
       if (report.Status != HidDeviceData.ReadStatus.Success || report.Data == null || report.Data.Length < 2)
       {
         return null;
       }
 
-      return report.Data.Skip(1).ToArray();
+      return report.Data.Skip(1).Take(len).ToArray();
     }
 
     public bool Write(byte[] data)

@@ -58,7 +58,7 @@ namespace TelneVia.Usb
           {
             // Uuid holds the system device path, so a match means this adapter is already known. A
             // known zombie is revived with the new handle instead of being added twice.
-            foreach (PicoProgInterface device in Devices)
+            foreach (PicoProgInterface device in Devices.Concat(Zombies))
             {
               if (device.Uuid.Equals(UniprogDevice.DevicePath))
               {
@@ -98,7 +98,7 @@ namespace TelneVia.Usb
           var booCont = false;
           // Same matching rule as for the older adapters: the path identifies the adapter, and
           // only a zombie is revived.
-          foreach (PicoProgInterface device in Devices)
+          foreach (PicoProgInterface device in Devices.Concat(Zombies))
           {
             if (device.Uuid.Equals(hidDevice.Path))
             {
@@ -130,11 +130,15 @@ namespace TelneVia.Usb
         }
       }
 
+      /// <summary>
+      /// Blank adapters come last, so a missing firmware file, which throws out of here, does not
+      /// keep the other adapters off the list.
+      /// </summary>
       protected override void AddNewDevices()
       {
-        InitBlankPicoProgDevices();
         AddPicoProgDevices();
         AddPicoProgLiteDevices();
+        InitBlankPicoProgDevices();
       }
 
       /// <summary>
