@@ -143,7 +143,7 @@ namespace TelneVia.Usb
                 dest |= j;
             }
             src &= dest;
-            return (T)Convert.ChangeType(src, typeof(T));
+            return (T)(typeof(T).IsEnum ? Enum.ToObject(typeof(T), src) : Convert.ChangeType(src, typeof(T)));
         }
 
         /// <summary>

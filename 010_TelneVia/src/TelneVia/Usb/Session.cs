@@ -191,10 +191,10 @@ namespace TelneVia.Usb
 
             if(session != null)
             {
-                // Assembly.GetEntryAssembly returns null when there is no managed entry point, for
-                // example under some test hosts, and this line then throws.
-                session.Application = Assembly.GetEntryAssembly().GetCustomAttribute<AssemblyTitleAttribute>().Title;
-                session.Version = Assembly.GetEntryAssembly().GetName().Version.ToString();
+                // Without a managed entry point (e.g. a test host) the library names itself.
+                Assembly application = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
+                session.Application = application.GetCustomAttribute<AssemblyTitleAttribute>().Title;
+                session.Version = application.GetName().Version.ToString();
                 session.Library = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyTitleAttribute>().Title;
                 session.LibraryVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 string sessionText = Json.serialize(session, false);

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SimulatedHardware;
+using TelneVia.Usb;
+using Xunit;
+
+namespace TelneVia.Tests
+{
+  /// <summary>
+  /// The AS6031 chip jobs, each on a simulated adapter listed by the shared device manager.
+  /// </summary>
+  [Collection("SharedDeviceManager")]
+  public class ChipTests : IDisposable
+  {
+    private readonly List<object> attached = new List<object>();
+
+    /// <summary>
+    /// Attaches a simulated adapter carrying chip and binds an AS6031 to it, as 008 does.
+    /// </summary>
+    private AS6031 Bind(SimulatedAS6031 chip, bool lite = false)
+    {
+      object adapter = lite ? (object) new SimulatedPicoProgLite(chip, "L" + attached.Count) : new SimulatedPicoProg(chip);
+      string path = lite ? ((SimulatedPicoProgLite) adapter).DevicePath : ((SimulatedPicoProg) adapter).DevicePath;
+      SimulatedBus.Attach(adapter);
+      attached.Add(adapter);
+      PicoProgInterface pp = PicoProgInterface.SharedDeviceManager.Devices.Single(d => d.Uuid == path);
+      Assert.True(pp.Open());
+      var device = new AS6031(pp);
+      device.Init();
+      return device;
+    }
+
+    public void Dispose()
+    {
+      attached.ForEach(SimulatedBus.Remove);
+    }
+
+    [Fact]
+    public void InitReadsTheChipAndCommitWritesIt()
+    {
+      var chip = new SimulatedAS6031();
+      chip.Ram[0xFF] = 0x00C0FFEE;
+      chip.Ram[0xC3] = 0x12345678;
+      chip.Ram[0xC4] = (uint) AS6031.InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS;
+      chip.Ram[0xD0] = 5;
+      chip.Ram[0xEC] = 0x1E0;
+
+      var device = Bind(chip);
+      device.ReloadSerialNumber();
+
+      Assert.Equal(ChipType.AS6031, device.ChipType);
+      Assert.Equal(0x00C0FFEEu, device.SerialNumber);
+      Assert.Equal(0x12345678u, device.ConfigurationRegister.CR_USM_OPT);
+      Assert.Equal(AS6031.InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS, device.ConfigurationRegister.CR_IEH);
+      Assert.Equal(5u, device.SpecialHandlingRegister.SHR_TOF_RATE);
+      Assert.Equal(0x1E0u, device.StatusResultRegister.SRR_FWU_RNG);
+      Assert.False(device.ConfigurationRegister.IsDirty);
+
+      device.ConfigurationRegister.CR_TPM = 0x00010ABC;
+      Assert.True(device.ConfigurationRegister.IsDirty);
+      device.ConfigurationRegister.Commit();
+      device.SpecialHandlingRegister.SHR_ZCD_FHL_U = 77;
+      device.SpecialHandlingRegister.Commit(nameof(AS6031.SpecialHandlingRegisterMemory.SHR_ZCD_FHL_U));
+      Assert.Equal(0x00010ABCu, chip.Ram[0xC7]);
+      Assert.Equal(0x12345678u, chip.Ram[0xC3]);
+      Assert.Equal(77u, chip.Ram[0xDA]);
+      Assert.False(device.ConfigurationRegister.IsDirty);
+
+      chip.Ram[0xE1] = (uint) AS6031.ErrorFlags.EF_TOF_TMO;
+      device.StatusResultRegister.ReloadErrorFlags();
+      Assert.Equal(AS6031.ErrorFlags.EF_TOF_TMO, device.StatusResultRegister.SRR_ERR_FLAG);
+      Assert.Equal(AS6031.SystemStatus.ERR_FLAG | AS6031.SystemStatus.RST_FLAG, device.ReloadSystemStatus());
+    }
+
+    [Fact]
+    public void ChipControlSendsItsCommandsAndShowsWhatComesBack()
+    {
+      var chip = new SimulatedAS6031 { SupplyVoltage = 3300, HighSpeedClock = 8000000 };
+      chip.RegisterDefaults[0x06] = 0x1000;
+      var device = Bind(chip, lite: true);
+
+      device.DisableWatchdog();
+      Assert.Equal((uint) AS6031.Watchdog.WatchdogDisable, chip.Ram[0xC0]);
+      Assert.False(device.WatchdogStatus);
+
+      // A reset brings the defaults back, and a disabled watchdog stays disabled.
+      chip.Ram[0xC6] = 0xFFFF;
+      device.ClearSystemStatusResetFlag();
+      device.SystemReset();
+      Assert.Equal(0x1000u, chip.Ram[0xC6]);
+      Assert.Equal((uint) AS6031.Watchdog.WatchdogDisable, chip.Ram[0xC0]);
+      Assert.True(device.ConfigurationRegister.IsDirty);
+      Assert.Equal(AS6031.SystemStatus.RST_FLAG, device.Status);
+
+      device.EnableWatchdog();
+      Assert.True(device.WatchdogStatus);
+      device.ClearSystemStatusResetFlag();
+      chip.Ram[0xE1] = (uint) AS6031.ErrorFlags.EF_AM_TMO;
+      Assert.Equal(AS6031.SystemStatus.ERR_FLAG, device.ReloadSystemStatus());
+      device.ClearSystemStatusErrorFlag();
+      Assert.Equal((AS6031.SystemStatus) 0, device.ReloadSystemStatus());
+
+      Assert.Equal(3300, device.ReloadVCCVoltage());
+      Assert.Equal(8000000, device.CalibrateHSC());
+      Assert.Equal(8000000, device.HCC);
+
+      chip.Ram[0xD8] = 0x11223344;
+      Assert.True(device.TestCommunication());
+      Assert.Equal(0x11223344u, chip.Ram[0xD8]);
+    }
+
+    [Fact]
+    public void SessionSavesLoadsPeeksAndRefusesAnotherChipType()
+    {
+      var first = new SimulatedAS6031();
+      first.Ram[0xC3] = 0xA5A5;
+      first.Ram[0xC5] = 0x101;
+      first.Ram[0xD1] = 42;
+      var source = Bind(first);
+      source.CustomMemoryMonitor.Add(new AS6031.DWord(source, 0x10, 1, "VOLUME", "Volume", "", 0.5, "l"));
+      var file = Path.GetTempFileName();
+      // Mono's JavaScriptSerializer cannot read back the ObservableCollection firmware parts.
+      new Session(source, file).Save(new Session.SessionSettings { FWC = false, FWD = false, CFMM = false });
+
+      var second = new SimulatedAS6031();
+      second.Ram[0x10] = 8;
+      var target = Bind(second);
+      var session = new Session(target, file);
+      var peek = session.Peek();
+      Assert.True(peek.CR && peek.SHR && peek.CMM);
+      Assert.False(peek.FWC || peek.FWD || peek.CFMM);
+
+      Assert.True(session.Load());
+      target.ConfigurationRegister.Commit();
+      target.SpecialHandlingRegister.Commit();
+      Assert.Equal(first.Ram.Skip(0xC0).Take(15), second.Ram.Skip(0xC0).Take(15));
+      Assert.Equal(42u, second.Ram[0xD1]);
+      target.CustomMemoryMonitor.Reload();
+      var word = Assert.Single(target.CustomMemoryMonitor.GetItems());
+      Assert.Equal(0x10, word.Address);
+      Assert.Equal("Volume", word.DisplayName);
+      Assert.Equal(4.0, word.CalculatedValue);
+
+      var other = new SimulatedAS6031 { IsAS6040 = true };
+      var ex = Assert.Throws<TelneViaUsbException>(() => new Session(Bind(other), file).Load());
+      Assert.Equal(TelneViaUsbException.ErrorCode.SESSION_CHIP_TYPE_MISMATCH, ex.Code);
+      File.Delete(file);
+    }
+
+    [Fact]
+    public void CustomFlagsFollowTheirRegister()
+    {
+      var chip = new SimulatedAS6031();
+      chip.Ram[0x30] = 1 << 3;
+      var device = Bind(chip);
+      var facade = device.CustomFlagsFacade.Create();
+      var raised = new List<string>();
+      facade.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+      // Leaving register 0x27 and joining 0x30 each tell the bound values.
+      facade.RegisterAddress = 0x30;
+      Assert.Equal(2, raised.Count(n => n == "RegisterName"));
+      raised.Clear();
+      facade.Number = 3;
+      Assert.Contains("Value", raised);
+
+      var shared = device.CustomFlagsFacade.Create();
+      shared.RegisterAddress = 0x30;
+      shared.Number = 3;
+      Assert.Equal(1, device.CustomFlagsMemoryMonitor.Length);
+
+      raised.Clear();
+      device.CustomFlagsFacade.Reload();
+      Assert.True(facade.Value);
+      Assert.True(shared.Value);
+      Assert.Contains("Value", raised);
+
+      raised.Clear();
+      shared.InterpretAs = false;
+      Assert.False(facade.Value);
+      Assert.Contains("Value", raised);
+
+      chip.Ram[0x30] = 0;
+      device.CustomFlagsMemoryMonitor.Commit();
+      Assert.Equal(1u << 3, chip.Ram[0x30]);
+    }
+
+    [Fact]
+    public void SaveConfigAsLegacyCfgWritesTheRegisters()
+    {
+      var chip = new SimulatedAS6031();
+      chip.Ram[0xC3] = 0xCAFE0001;
+      chip.Ram[0xDB] = 0x2A;
+      var device = Bind(chip);
+      var file = Path.GetTempFileName();
+      device.SaveConfigAsLegacyCfg(file);
+
+      var lines = File.ReadAllLines(file);
+      File.Delete(file);
+      Assert.StartsWith("org ROM_ADD_CFG", lines[0]);
+      Assert.Equal(21, lines.Length);
+      Assert.Equal("equal 0xCAFE0001\t; [0xC3] CR_USM_OPT", lines[4]);
+      Assert.Equal("equal 0x0000002A\t; [0xDB] SHR_ZCD_FHL_D", lines[20]);
+    }
+  }
+}
