@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using SimulatedHardware;
 using TelneVia.Usb;
 
 namespace TelneVia.Example
@@ -10,7 +12,28 @@ namespace TelneVia.Example
   {
     public static void Main()
     {
-      Console.WriteLine($"Adapters listed: {PicoProgInterface.SharedDeviceManager.Devices.Count}");
+      var picoProg = new SimulatedPicoProg(new SimulatedAS6031());
+      var lite = new SimulatedPicoProgLite(new SimulatedAS6031 {IsAS6040 = true}, "PPL-0001");
+      SimulatedBus.Attach(picoProg);
+      SimulatedBus.Attach(lite);
+
+      var devices = PicoProgInterface.SharedDeviceManager.Devices;
+      Console.WriteLine($"Adapters listed: {devices.Count}");
+      foreach (var device in devices.ToList())
+      {
+        device.Open();
+        Console.WriteLine($"{device.Type} at {device.Uuid}");
+        Console.WriteLine($"  firmware version: {device.ReadPicoProgFirmwareVersion()}");
+        Console.WriteLine($"  interface: {device.IoType}");
+        Console.WriteLine($"  chip: {device.GetChipType()}, connected: {device.TestChipConnection()}");
+        device.Write(0x5A, (ushort) 0xC5, new byte[] {0x12, 0x34, 0x56, 0x78});
+        Console.WriteLine($"  CR_CPM written 12345678, read back {device.Read(0x7A, (ushort) 0xC5, 4).ToUInt32():X8}");
+      }
+
+      SimulatedBus.Remove(picoProg);
+      Console.WriteLine($"PicoProg removed: {devices.Count} listed");
+      SimulatedBus.Attach(picoProg);
+      Console.WriteLine($"PicoProg attached again: {devices.Count} listed");
     }
   }
 }
