@@ -34,6 +34,15 @@ namespace TelneVia.Example
       Console.WriteLine($"PicoProg removed: {devices.Count} listed");
       SimulatedBus.Attach(picoProg);
       Console.WriteLine($"PicoProg attached again: {devices.Count} listed");
+
+      picoProg.Chip.Ram[0xFF] = 0x00C0FFEE;
+      var chip = new AS6031(devices.Single(d => d.Uuid == picoProg.DevicePath));
+      chip.Init();
+      Console.WriteLine($"AS6031 on the PicoProg: {chip.ChipType}, serial {chip.ReloadSerialNumber():X8}");
+      chip.ConfigurationRegister.CR_USM_OPT = 0xCAFE;
+      chip.ConfigurationRegister.Commit();
+      Console.WriteLine($"  CR_USM_OPT committed, the chip holds {picoProg.Chip.Ram[0xC3]:X8}");
+      Console.WriteLine($"  system status: {chip.ReloadSystemStatus()}, VCC {chip.ReloadVCCVoltage()} mV, HCC {chip.CalibrateHSC()} Hz");
     }
   }
 }
