@@ -39,12 +39,15 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.Services
             }
         }
 
-        protected bool IsDummy => PicoProgInterface?.Type == PicoProgInterface.PicoProgInterfaceType.Dummy;
+        protected bool IsDummy => PicoProgInterface?.Type == PicoProgInterface.PicoProgInterfaceType.PicoProgDummy;
         protected bool IsPicoProgLite => PicoProgInterface?.Type == PicoProgInterface.PicoProgInterfaceType.PicoProgLite;
 
         public PicoProgService()
         {
             PicoProgInterface.SharedDeviceManager.Devices.CollectionChanged += PicoProgDevices_CollectionChanged;
+            // The manager's first scan ran before this subscription, so a device attached at start
+            // is selected here.
+            InitializePicoProg();
         }
 
         public PicoProgInterface GetPicoProgInterface()

@@ -2,7 +2,6 @@ using TelneVia.PicoProgLiteFirmwareUpdater.ViewModels.Interfaces;
 using TelneVia.Common.Commands;
 using System.Diagnostics;
 using System.IO;
-using TelneVia.Common.Services.Implementations;
 using TelneVia.Common.Services.Interfaces;
 
 namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using TelviTia.Common.Utilities;
-using TelneVia.Common.Services.Implementations;
 using TelneVia.Common.Services.Interfaces;
 
 namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels

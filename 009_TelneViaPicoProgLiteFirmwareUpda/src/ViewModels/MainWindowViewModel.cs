@@ -81,7 +81,7 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
         {
             // Also true with no device or a dummy, so the user can update a device that is already
             // in bootloader mode and no longer shows as a PicoProg-Lite.
-            if (PicoProgInterface == null || PicoProgInterface.Type == PicoProgInterfaceType.Dummy ||
+            if (PicoProgInterface == null || PicoProgInterface.Type == PicoProgInterfaceType.PicoProgDummy ||
                                              PicoProgInterface.Type == PicoProgInterfaceType.PicoProgLite)
             {
                 return true;

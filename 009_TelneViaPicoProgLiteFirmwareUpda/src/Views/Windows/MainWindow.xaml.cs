@@ -1,10 +1,8 @@
 using System;
 using System.Windows;
-using TelneVia.Common.Views;
 using TelneVia.PicoProgLiteFirmwareUpdater.ViewModels.Interfaces;
 using TelneVia.PicoProgLiteFirmwareUpdater.Views.Windows;
 using TelneVia.Common.Services.Interfaces;
-using TelneVia.Common.Services.Implementations;
 
 namespace TelneVia.PicoProgLiteFirmwareUpdater.Views.Windows
 {
