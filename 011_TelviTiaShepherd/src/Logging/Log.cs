@@ -5,8 +5,8 @@ using System.IO;
 namespace TelviTia.Shepherd.Logging
 {
     /// <summary>
-    /// Process-wide log. Each entry is one line "yyyy-MM-dd HH:mm:ss.fff [LEVEL] message", appended
-    /// to the log file at once; entries made before ShepherdLib.Init are dropped.
+    /// Process-wide log. Each entry starts "yyyy-MM-dd HH:mm:ss.fff [LEVEL]" and is appended to the
+    /// log file at once; entries made before ShepherdLib.Init are dropped.
     /// </summary>
     public static class Log
     {
