@@ -226,7 +226,7 @@ namespace TelneVia.Usb
             StatusResultRegister.PartialReload();
             byte[] data = Read(FrontendDataBufferAddressTOF.FDB_US_TOF_SUM_OF_ALL_U, 112);
             FrontendProcessingStatusFlags fep = StatusResultRegister.SRR_FEP_STF;
-            if ((fep & (FrontendProcessingStatusFlags.US_U_UPD | FrontendProcessingStatusFlags.US_D_UPD | FrontendProcessingStatusFlags.US_TOF_UPD)) != 0)
+            if ((fep & (FrontendProcessingStatusFlags.US_U_UPD | FrontendProcessingStatusFlags.US_D_UPD | FrontendProcessingStatusFlags.US_TOF_UPD | FrontendProcessingStatusFlags.US_TOF_EDGE)) != 0)
             {
                 FrontendDataBufferTOF.Read(data);
             }
