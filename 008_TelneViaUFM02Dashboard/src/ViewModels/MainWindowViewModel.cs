@@ -119,10 +119,10 @@ namespace TelneVia.UFM02Dashboard.ViewModels
         /// into the chip.
         /// </summary>
         public DelegateCommand<string> LoadConfigCommand => loadConfigCommand ?? (loadConfigCommand = new DelegateCommand<string>(ExecuteLoadConfigCommand
-            , filePath => DeviceInterface != null));
+            , filePath => DeviceInterface != null && IsMeasuring == false));
 
         public DelegateCommand LoadConfigBrowseCommand => loadConfigBrowseCommand ?? (loadConfigBrowseCommand = new DelegateCommand(ExecuteLoadConfigBrowseCommand
-            , () => DeviceInterface != null));
+            , () => DeviceInterface != null && IsMeasuring == false));
 
         public DelegateCommand ClearRecentConfigsCommand => clearRecentConfigsCommand ?? (clearRecentConfigsCommand = new DelegateCommand(FileSystemService.ClearRecentConfigurationFiles));
 
@@ -203,8 +203,9 @@ namespace TelneVia.UFM02Dashboard.ViewModels
         }
 
         /// <summary>
-        /// An empty path (nothing selected, or the dialog cancelled) loads nothing; only a file
-        /// that loaded joins the recent list.
+        /// An empty path (nothing selected, or the dialog cancelled) loads nothing. The session
+        /// fills the register copies, which are then written to the chip; only a file that loaded
+        /// joins the recent list.
         /// </summary>
         private void ExecuteLoadConfigCommand(string filePath)
         {
@@ -212,7 +213,16 @@ namespace TelneVia.UFM02Dashboard.ViewModels
             {
                 if (SessionService.LoadConfig(DeviceInterface, filePath) == true)
                 {
-                    FileSystemService.AddRecentConfigurationFile(filePath);
+                    try
+                    {
+                        DeviceInterface.ConfigurationRegister.Commit();
+                        DeviceInterface.SpecialHandlingRegister.Commit();
+                        FileSystemService.AddRecentConfigurationFile(filePath);
+                    }
+                    catch (TelneViaUsbException e)
+                    {
+                        Log.Exception(e);
+                    }
                 }
             }
         }
