@@ -345,7 +345,7 @@ namespace TelneVia.Usb
                 // MCM is set. Without TOF, the interrupt alone is enough.
                 valid = hasTOF ? hasMCM : true;                
             }
-            else if (force)
+            if (!valid && force)
             {
                 // The dirty state is saved and restored so that the forced flag commits do not
                 // mark the configuration as changed by the user.
