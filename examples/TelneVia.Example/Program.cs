@@ -43,6 +43,20 @@ namespace TelneVia.Example
       chip.ConfigurationRegister.Commit();
       Console.WriteLine($"  CR_USM_OPT committed, the chip holds {picoProg.Chip.Ram[0xC3]:X8}");
       Console.WriteLine($"  system status: {chip.ReloadSystemStatus()}, VCC {chip.ReloadVCCVoltage()} mV, HCC {chip.CalibrateHSC()} Hz");
+
+      // One measurement cycle: first hits 16.5 and 16 periods, amplitudes between the calibration words.
+      Console.WriteLine($"  measurement setup valid: {chip.SetupMeasurement(false)}, forced: {chip.SetupMeasurement(true)}");
+      Console.WriteLine($"  measurement started: {chip.StartMeasurement()}");
+      var ram = picoProg.Chip.Ram;
+      ram[0x88] = 0x108000;
+      ram[0x92] = 0x100000;
+      ram[0x83] = 0xC80000;
+      ram[0x87] = 0x640000;
+      ram[0x82] = 0x960000;
+      picoProg.Chip.FinishCycle(SimulatedAS6031.US_U_UPD | SimulatedAS6031.US_D_UPD | SimulatedAS6031.US_TOF_UPD | SimulatedAS6031.US_AM_UPD | SimulatedAS6031.US_AMC_UPD);
+      Console.WriteLine($"  update: {chip.MeasurementUpdate()}, TOF_0 up {chip.FrontendDataBufferTOF.FDB_US_TOF_0_U} ns, down {chip.FrontendDataBufferTOF.FDB_US_TOF_0_D} ns, AM up {chip.FrontendDataBufferAM.AM_U_V} mV");
+      chip.StopMeasurement();
+      Console.WriteLine($"  measurement stopped, running: {chip.MeasurementIsRunning}");
     }
   }
 }
