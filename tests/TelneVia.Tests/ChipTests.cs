@@ -120,23 +120,27 @@ namespace TelneVia.Tests
       first.Ram[0xD1] = 42;
       var source = Bind(first);
       source.CustomMemoryMonitor.Add(new AS6031.DWord(source, 0x10, 1, "VOLUME", "Volume", "", 0.5, "l"));
+      source.Firmware.CodeUser.Data.Add(0x5C);
+      source.Firmware.DataUser.Data.Add(new AS6031.FirmwareDataUserMemory.FirmwareDataUserItem { Value = 9, DisplayName = "N" });
       var file = Path.GetTempFileName();
-      // Mono's JavaScriptSerializer cannot read back the ObservableCollection firmware parts.
-      new Session(source, file).Save(new Session.SessionSettings { FWC = false, FWD = false, CFMM = false });
+      new Session(source, file).Save(new Session.SessionSettings { CFMM = false });
 
       var second = new SimulatedAS6031();
       second.Ram[0x10] = 8;
       var target = Bind(second);
       var session = new Session(target, file);
       var peek = session.Peek();
-      Assert.True(peek.CR && peek.SHR && peek.CMM);
-      Assert.False(peek.FWC || peek.FWD || peek.CFMM);
+      Assert.True(peek.FWC && peek.FWD && peek.CR && peek.SHR && peek.CMM);
+      Assert.False(peek.CFMM);
 
       Assert.True(session.Load());
       target.ConfigurationRegister.Commit();
       target.SpecialHandlingRegister.Commit();
       Assert.Equal(first.Ram.Skip(0xC0).Take(15), second.Ram.Skip(0xC0).Take(15));
       Assert.Equal(42u, second.Ram[0xD1]);
+      Assert.Equal(new byte[] { 0x5C }, target.Firmware.CodeUser.Data);
+      var item = Assert.Single(target.Firmware.DataUser.Data);
+      Assert.Equal((9u, "N"), (item.Value, item.DisplayName));
       target.CustomMemoryMonitor.Reload();
       var word = Assert.Single(target.CustomMemoryMonitor.GetItems());
       Assert.Equal(0x10, word.Address);

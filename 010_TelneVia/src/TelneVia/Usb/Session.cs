@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using TelviTia.Data;
@@ -47,8 +48,10 @@ namespace TelneVia.Usb
         {
             internal static string TYPE_AS6031 = "as6031";
             internal static string TYPE_AS6040 = "as6040";
-            public ObservableCollection<byte> FirmwareCode;
-            public ObservableCollection<AS6031.FirmwareDataUserMemory.FirmwareDataUserItem> FirmwareData;
+            // Arrays, because Mono's JavaScriptSerializer reads a JSON list back only into an array
+            // or a type that List<T> can be assigned to, not into an ObservableCollection<T>.
+            public Byte[] FirmwareCode;
+            public AS6031.FirmwareDataUserMemory.FirmwareDataUserItem[] FirmwareData;
             public Byte[] ConfigurationRegister;
             public Byte[] SpecialHandlingRegister;
             public AS6031.DWord[] CustomMemoryMonitor;
@@ -112,8 +115,8 @@ namespace TelneVia.Usb
                         {
                             // A part is applied only if it is both enabled and present in the
                             // file, so missing parts leave the chip's current values untouched.
-                            if (settings.FWC && data.FirmwareCode != null) sensor.Firmware.CodeUser.Data = data.FirmwareCode;
-                            if (settings.FWD && data.FirmwareData != null) sensor.Firmware.DataUser.Data = data.FirmwareData;
+                            if (settings.FWC && data.FirmwareCode != null) sensor.Firmware.CodeUser.Data = new ObservableCollection<byte>(data.FirmwareCode);
+                            if (settings.FWD && data.FirmwareData != null) sensor.Firmware.DataUser.Data = new ObservableCollection<AS6031.FirmwareDataUserMemory.FirmwareDataUserItem>(data.FirmwareData);
                             if (settings.CR && data.ConfigurationRegister != null) sensor.ConfigurationRegister.Read(data.ConfigurationRegister, true);
                             if (settings.SHR && data.SpecialHandlingRegister != null) sensor.SpecialHandlingRegister.Read(data.SpecialHandlingRegister, true);
                             if (settings.CMM && data.CustomMemoryMonitor != null)
@@ -180,8 +183,8 @@ namespace TelneVia.Usb
                 // Any AS6031 instance whose type is not AS6031 is tagged as AS6040.
                 session = new AS6031_SessionData(Chip.ChipType == ChipType.AS6031 ? AS6031_SessionData.TYPE_AS6031 : AS6031_SessionData.TYPE_AS6040)
                 {
-                    FirmwareCode = settings.FWC ? sensor.Firmware.CodeUser.Data : null,
-                    FirmwareData = settings.FWD ? sensor.Firmware.DataUser.Data : null,
+                    FirmwareCode = settings.FWC ? sensor.Firmware.CodeUser.Data.ToArray() : null,
+                    FirmwareData = settings.FWD ? sensor.Firmware.DataUser.Data.ToArray() : null,
                     ConfigurationRegister = settings.CR ? sensor.ConfigurationRegister.GenData() : null,
                     SpecialHandlingRegister = settings.SHR ? sensor.SpecialHandlingRegister.GenData() : null,
                     CustomMemoryMonitor = settings.CMM ? sensor.CustomMemoryMonitor.GenData<AS6031.DWord>() : null,
