@@ -12,31 +12,8 @@ namespace TelneVia.Tests
   /// The AS6031 chip jobs, each on a simulated adapter listed by the shared device manager.
   /// </summary>
   [Collection("SharedDeviceManager")]
-  public class ChipTests : IDisposable
+  public class ChipTests : ChipTestBase
   {
-    private readonly List<object> attached = new List<object>();
-
-    /// <summary>
-    /// Attaches a simulated adapter carrying chip and binds an AS6031 to it, as 008 does.
-    /// </summary>
-    private AS6031 Bind(SimulatedAS6031 chip, bool lite = false)
-    {
-      object adapter = lite ? (object) new SimulatedPicoProgLite(chip, "L" + attached.Count) : new SimulatedPicoProg(chip);
-      string path = lite ? ((SimulatedPicoProgLite) adapter).DevicePath : ((SimulatedPicoProg) adapter).DevicePath;
-      SimulatedBus.Attach(adapter);
-      attached.Add(adapter);
-      PicoProgInterface pp = PicoProgInterface.SharedDeviceManager.Devices.Single(d => d.Uuid == path);
-      Assert.True(pp.Open());
-      var device = new AS6031(pp);
-      device.Init();
-      return device;
-    }
-
-    public void Dispose()
-    {
-      attached.ForEach(SimulatedBus.Remove);
-    }
-
     [Fact]
     public void InitReadsTheChipAndCommitWritesIt()
     {

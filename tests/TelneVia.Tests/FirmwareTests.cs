@@ -14,9 +14,8 @@ namespace TelneVia.Tests
   /// The AS6031 firmware jobs on a simulated adapter listed by the shared device manager.
   /// </summary>
   [Collection("SharedDeviceManager")]
-  public class FirmwareTests : IDisposable
+  public class FirmwareTests : ChipTestBase
   {
-    private readonly List<object> attached = new List<object>();
     private readonly string file = Path.GetTempFileName();
 
     /// <summary>
@@ -26,20 +25,12 @@ namespace TelneVia.Tests
     private AS6031 Bind(SimulatedAS6031 chip, uint codeRange, bool lite = false)
     {
       chip.Ram[0xEC] = codeRange;
-      object adapter = lite ? (object) new SimulatedPicoProgLite(chip, "F" + attached.Count) : new SimulatedPicoProg(chip);
-      SimulatedBus.Attach(adapter);
-      attached.Add(adapter);
-      string path = lite ? ((SimulatedPicoProgLite) adapter).DevicePath : ((SimulatedPicoProg) adapter).DevicePath;
-      PicoProgInterface pp = PicoProgInterface.SharedDeviceManager.Devices.Single(d => d.Uuid == path);
-      Assert.True(pp.Open());
-      var device = new AS6031(pp);
-      device.Init();
-      return device;
+      return Bind(chip, lite);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-      attached.ForEach(SimulatedBus.Remove);
+      base.Dispose();
       File.Delete(file);
     }
 

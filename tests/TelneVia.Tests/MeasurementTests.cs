@@ -14,30 +14,10 @@ namespace TelneVia.Tests
   /// clock periods with 16 fractional bits; its clock calibration finds 4 MHz, a 250 ns period.
   /// </summary>
   [Collection("SharedDeviceManager")]
-  public class MeasurementTests : IDisposable
+  public class MeasurementTests : ChipTestBase
   {
     private const double PeriodNs = 250;
     private const uint UltrasonicFlags = SimulatedAS6031.US_U_UPD | SimulatedAS6031.US_D_UPD | SimulatedAS6031.US_TOF_UPD | SimulatedAS6031.US_AM_UPD | SimulatedAS6031.US_AMC_UPD;
-    private readonly List<object> attached = new List<object>();
-
-    private AS6031 Bind(SimulatedAS6031 chip, bool lite = false)
-    {
-      object adapter = lite ? (object) new SimulatedPicoProgLite(chip, "M" + attached.Count) : new SimulatedPicoProg(chip);
-      string path = lite ? ((SimulatedPicoProgLite) adapter).DevicePath : ((SimulatedPicoProg) adapter).DevicePath;
-      SimulatedBus.Attach(adapter);
-      attached.Add(adapter);
-      PicoProgInterface pp = PicoProgInterface.SharedDeviceManager.Devices.Single(d => d.Uuid == path);
-      Assert.True(pp.Open());
-      var device = new AS6031(pp);
-      device.Init();
-      return device;
-    }
-
-    public void Dispose()
-    {
-      attached.ForEach(SimulatedBus.Remove);
-    }
-
     private static uint Word(double periods)
     {
       return (uint) Math.Round(periods * 65536);
