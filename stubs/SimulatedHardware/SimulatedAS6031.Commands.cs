@@ -4,7 +4,7 @@ namespace SimulatedHardware
 {
   /// <summary>
   /// Implements the hooks of the core part. Other parts extend the chip through the hooks declared
-  /// at the end: remote control words (SHR_RC), measure tasks and opcodes not handled here.
+  /// at the end: remote control words (SHR_RC) and opcodes not handled here.
   /// </summary>
   public partial class SimulatedAS6031
   {
@@ -105,10 +105,6 @@ namespace SimulatedHardware
       {
         reply[0] = SystemStatus;
       }
-      else
-      {
-        OnOtherCommandRead(opcode, parameter, reply);
-      }
     }
 
     partial void OnRegisterWritten(ushort address, uint value)
@@ -161,8 +157,6 @@ namespace SimulatedHardware
         Ram[SRR_HCC_VAL] = (uint) System.Math.Round(HighSpeedClock * 4 / 32768 * 65536);
         Ram[SRR_FEP_STF] |= 1;
       }
-
-      OnMeasureTasks(tasks);
     }
 
     /// <summary>
@@ -171,15 +165,8 @@ namespace SimulatedHardware
     partial void OnRemoteControl(uint value);
 
     /// <summary>
-    /// After the measure tasks handled here (TOF, AM, AMC and ZCC are left to this hook).
-    /// </summary>
-    partial void OnMeasureTasks(byte tasks);
-
-    /// <summary>
     /// Remote command opcodes not handled here, such as RC_FW_CHKSUM.
     /// </summary>
     partial void OnOtherCommand(byte opcode, ushort parameter, byte[] data);
-
-    partial void OnOtherCommandRead(byte opcode, ushort parameter, byte[] reply);
   }
 }

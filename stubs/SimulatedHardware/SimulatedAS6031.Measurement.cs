@@ -29,18 +29,5 @@ namespace SimulatedHardware
         PublishFrontendResult();
       }
     }
-
-    /// <summary>
-    /// A requested TOF (bit 2), AM (3) or AMC (4) task ends a cycle over the buffer as it stands.
-    /// </summary>
-    partial void OnMeasureTasks(byte tasks)
-    {
-      uint flags = ((tasks & 1 << 2) != 0 ? US_U_UPD | US_D_UPD | US_TOF_UPD : 0)
-        | ((tasks & 1 << 3) != 0 ? US_AM_UPD : 0) | ((tasks & 1 << 4) != 0 ? US_AMC_UPD : 0);
-      if (flags != 0)
-      {
-        FinishCycle(flags);
-      }
-    }
   }
 }

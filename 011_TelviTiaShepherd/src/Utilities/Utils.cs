@@ -25,13 +25,10 @@ namespace TelviTia.Common.Utilities
 
         /// <summary>
         /// The WPF pack URI of a resource compiled into the entry assembly, e.g.
-        /// "Styles/Colors.xaml". The "pack" scheme is registered here when WPF has not yet done so.
+        /// "Styles/Colors.xaml".
         /// </summary>
         public static Uri getAbsoluteResourceUri(string relativePath)
         {
-            if (!UriParser.IsKnownScheme("pack"))
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
-
             var assemblyName = Assembly.GetEntryAssembly().GetName().Name;
             return new Uri($"pack://application:,,,/{assemblyName};component/{relativePath.TrimStart('/')}", UriKind.Absolute);
         }
