@@ -123,7 +123,7 @@ namespace TelneVia.UFM02Dashboard
 		private bool IsEulaAccepted()
 		{
 			var eulaAgreement = Path.Combine(localStoragePath, "TelneVia.dat");
-			var eulaAgreementTemp = Path.Combine(Path.GetTempPath(), "TelneVia.dat");
+			var eulaAgreementTemp = Path.Combine(Path.GetTempPath(), "TelneVia.UFM02Dashboard.dat");
 
 			// If the EULA has already been agreed to, don't show it again
 			if (File.Exists(eulaAgreement) || File.Exists(eulaAgreementTemp))

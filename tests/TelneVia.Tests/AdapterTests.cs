@@ -71,18 +71,29 @@ namespace TelneVia.Tests
     }
 
     [Fact]
-    public void MissingFirmwareFileIsReportedToTheScan()
+    public void MissingFirmwareFileIsReportedToTheScanAndSettingTheFileProgramsTheAttachedAdapter()
     {
+      var hex = Path.GetTempFileName();
+      File.WriteAllLines(hex, new[] {":0300000002000CEF", ":00000001FF"});
       var blank = new SimulatedPicoProg(new SimulatedAS6031(), true);
       PicoProgInterface.SharedDeviceManager.FirmwarePath = Path.Combine(Path.GetTempPath(), "missing-firmware.hex");
       try
       {
         Assert.Throws<FileNotFoundException>(() => SimulatedBus.Attach(blank));
         Assert.Null(Listed(blank.DevicePath));
+
+        // A cancelled file dialog sets no path: the scan it starts leaves the adapter blank.
+        PicoProgInterface.SharedDeviceManager.FirmwarePath = null;
+        Assert.Null(Listed(blank.DevicePath));
+
+        PicoProgInterface.SharedDeviceManager.FirmwarePath = hex;
+        Assert.Equal(new byte[] {0x02, 0x00, 0x0C}, blank.Memory.Take(3));
+        Assert.IsType<PicoProg>(Listed(blank.DevicePath));
       }
       finally
       {
         SimulatedBus.Remove(blank);
+        File.Delete(hex);
       }
     }
 

@@ -35,8 +35,16 @@ namespace TelneVia.Usb
       removal.EventArrived += DeviceRemovalHandler;
       removal.Start();
 
-      // Picks up the devices already attached. A scan that fails here (a blank adapter before its
-      // firmware path is set) must not stop the manager; the next arrival scans again.
+      // Picks up the devices already attached.
+      ScanAttachedDevices();
+    }
+
+    /// <summary>
+    /// Scans as a device arrival does. A scan that fails (a blank adapter while its firmware path
+    /// is missing) must not stop the manager; the next scan tries again.
+    /// </summary>
+    protected void ScanAttachedDevices()
+    {
       try
       {
         DeviceArrivalHandler(null, null);

@@ -24,7 +24,20 @@ namespace TelneVia.Usb
       private static UsbId UsbId_PICOPROG_LITE =
         new UsbId((UInt16) 0x194E, (UInt16) 0x1014);
 
-      public string FirmwarePath { get; set; }
+      private string firmwarePath;
+
+      /// <summary>
+      /// Setting it scans again, so that blank adapters already attached receive the firmware.
+      /// </summary>
+      public string FirmwarePath
+      {
+        get { return firmwarePath; }
+        set
+        {
+          firmwarePath = value;
+          ScanAttachedDevices();
+        }
+      }
 
       /// <summary>
       /// Blank adapters only receive firmware here and are never added to Devices.
@@ -39,8 +52,8 @@ namespace TelneVia.Usb
           if (uDevice != null)
           {
             var pp = new PicoProg(uDevice);
-            // FirmwarePath must be set before a blank adapter is present; a null or bad path makes
-            // the file read throw out of AddNewDevices.
+            // A null or bad FirmwarePath makes the file read throw out of AddNewDevices; setting
+            // FirmwarePath scans again.
             pp.DownloadFirmwareToPicoProg(FirmwarePath);
           }
         }
