@@ -108,9 +108,8 @@ namespace TelneVia.Devices.Cp2112 {
                             break;
                         case ResponseStatus.ERROR:
                         default:
-                            ret.Clear();
-                            retries = 0;
-                            break;
+                            // The address did not answer: null tells callers and Probe so.
+                            return null;
                     }
                 } else {
                     // too many preliminary responses to recover from. trigger fake data
@@ -118,8 +117,8 @@ namespace TelneVia.Devices.Cp2112 {
                 }
             }
             // A short or overlong result marks the bridge as dirty, so the next locked operation
-            // runs AutoClear first; the caller always gets exactly len bytes, zero-filled when too
-            // few arrived.
+            // runs AutoClear first; the caller gets exactly len bytes, zero-filled when too few
+            // arrived, or null after an error status.
             if (ret.Count != len) {
                 dirty++;
                 if (ret.Count > len)

@@ -29,7 +29,7 @@ namespace TelneVia.Devices.Ens16x
                 if (value && Locale == InvariantCulture) {
                     Locale = new CultureInfo("de-De");
                 } else
-                if (Locale != InvariantCulture) {
+                if (!value && Locale != InvariantCulture) {
                     Locale = InvariantCulture;
                 }
             }

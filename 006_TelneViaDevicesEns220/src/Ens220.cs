@@ -37,6 +37,7 @@ namespace TelneVia.Devices.Ens220
 					var d = new HID( e );
 					var rawSerial = d.ReadSerialNumber();
 					bool contains = false;
+					CP2112 cp2112 = null;
 					foreach ( var c in Devices )
 					{
 						if ( c.RawSerial.Equals( rawSerial ) )
@@ -47,10 +48,9 @@ namespace TelneVia.Devices.Ens220
 								// Revival needs the previous slave address. If the old device is
 								// not an I2cBridge, the match is still counted but nothing is
 								// revived.
-								if ( !(c.device is I2cBridge br) ) break;
-								c.Revive( new I2cBridge( new CP2112( d ), br.SlaveAddress ) );
+								if ( !(c.device is I2cBridge br) ) continue;
+								c.Revive( new I2cBridge( cp2112 = cp2112 ?? new CP2112( d ), br.SlaveAddress ) );
 							}
-							break;
 						}
 					}
 					if ( !contains )
@@ -76,11 +76,10 @@ namespace TelneVia.Devices.Ens220
 				foreach ( var e in hidDevices )
 				{
 					var serial = (new HID( e )).ReadSerialNumber();
-					foreach ( var d in activeDevices )
+					foreach ( var d in activeDevices.ToList() )
 						if ( d.RawSerial.Equals( serial ) )
 						{
 							activeDevices.Remove( d );
-							break;
 						}
 				}
 				return activeDevices;
@@ -413,18 +412,17 @@ namespace TelneVia.Devices.Ens220
 				var oldSettings = new MeasurementSettings();
 				oldSettings.SetData( Settings );
 				
-				SingleShotMode = (byte)( Settings.SingleShotMode | (byte)(ModeConfiguration.Start) );
-				MeasurementTimeSingleShot = Settings.MeasurementTimeSingleShot;
-
 				Settings.Sensor = SensorStatus.Temperature | SensorStatus.Pressure;
 				Settings.PressureDataPath = PressureDataPath.Direct;
 				Settings.PressureConversionTime = PressureConversionTime.T_4_1;
 				Settings.PressureTemperatureRatio = PressureTemperatureRatio.PT_16;
 				Settings.OversamplingOfPressure = Oversampling.N_32;
 				Settings.OversamplingOfTemperature = Oversampling.N_8;
+				SingleShotMode = (byte)( Settings.SingleShotMode | (byte)(ModeConfiguration.Start) );
+				MeasurementTimeSingleShot = Settings.MeasurementTimeSingleShot;
 				WriteConfig();
 
-				for ( int i = 0; i < samples; i++ )
+				for ( int i = 0; i < pressures.Length; i++ )
 				{
 					SingleShotMeasure();
 					if( ReadTemparatureAndPressure() )
@@ -455,8 +453,8 @@ namespace TelneVia.Devices.Ens220
 
 					// Median index over the sorted arrays: failed samples stay as zeros and sort
 					// to the front, so the index skips them. Example with 20 slots and 18 good
-					// samples: 20 - 18 + 10 = 12.
-					int ave = temperatureKelvins.Length - samples + temperatureKelvins.Length/2;
+					// samples: 20 - 18 + 9 = 11.
+					int ave = temperatureKelvins.Length - samples + samples/2;
 					// Dry-air density equals p / (T * R) with R = 287.0501 J/(kg*K). For example,
 					// 101325 / (293.15 * 287.0501) is about 1.204 kg/m³.
 					double dadOwn = pressures[ave] / (temperatureKelvins[ave] * 287.0501 );

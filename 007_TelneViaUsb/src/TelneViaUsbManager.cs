@@ -28,9 +28,9 @@ namespace TelneVia.Usb
         {
             foreach (UsbRegistry tmpRegistry in UsbDevice.AllDevices.FindAll(new UsbDeviceFinder(vendorID)))
             {
-                // A device is matched only by equal Count among this vendor's devices; the first
-                // match wins, and if none matches the passed registry is returned unchanged.
-                if (usbRegistry.Count == tmpRegistry.Count)
+                // A device is matched by its DevicePath among this vendor's devices; if none
+                // matches the passed registry is returned unchanged.
+                if (usbRegistry.DevicePath == tmpRegistry.DevicePath)
                 {
                     usbRegistry = tmpRegistry;
                     break;

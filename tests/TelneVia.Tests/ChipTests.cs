@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using SimulatedHardware;
 using TelneVia.Usb;
+using TelviTia.Data;
 using Xunit;
 
 namespace TelneVia.Tests
@@ -23,6 +24,8 @@ namespace TelneVia.Tests
       chip.Ram[0xC4] = (uint) AS6031.InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS;
       chip.Ram[0xD0] = 5;
       chip.Ram[0xEC] = 0x1E0;
+      // A clock calibrated marginally below the nominal 7.733248 MHz.
+      chip.Ram[0xE4] = 7700000 * 8;
 
       var device = Bind(chip);
       device.ReloadSerialNumber();
@@ -33,6 +36,10 @@ namespace TelneVia.Tests
       Assert.Equal(AS6031.InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS, device.ConfigurationRegister.CR_IEH);
       Assert.Equal(5u, device.SpecialHandlingRegister.SHR_TOF_RATE);
       Assert.Equal(0x1E0u, device.StatusResultRegister.SRR_FWU_RNG);
+      Assert.Equal(8000000u, device.GuessedHSOFrequnecy);
+      // Enums read only as many bytes as their type holds.
+      Assert.Equal(AS6031.SystemStatus.RST_FLAG, new byte[] { (byte) AS6031.SystemStatus.RST_FLAG, 0xFF, 0xFF, 0xFF }.ToEnum<AS6031.SystemStatus>());
+      Assert.Equal(AS6031.StatusResultRegisterAddress.SRR_GPI, new byte[] { 0x00, 0xE3, 0xFF }.ToEnum<AS6031.StatusResultRegisterAddress>());
       Assert.False(device.ConfigurationRegister.IsDirty);
 
       device.ConfigurationRegister.CR_TPM = 0x00010ABC;
@@ -106,6 +113,8 @@ namespace TelneVia.Tests
       second.Ram[0x10] = 8;
       var target = Bind(second);
       var session = new Session(target, file);
+      // A null-omitting serialization elsewhere leaves its converter registered for the load.
+      Assert.Equal(Json.serialize(ChipType.AS6031), Json.serialize(ChipType.AS6031, true));
       var peek = session.Peek();
       Assert.True(peek.FWC && peek.FWD && peek.CR && peek.SHR && peek.CMM);
       Assert.False(peek.CFMM);
@@ -165,6 +174,10 @@ namespace TelneVia.Tests
       chip.Ram[0x30] = 0;
       device.CustomFlagsMemoryMonitor.Commit();
       Assert.Equal(1u << 3, chip.Ram[0x30]);
+
+      // Clearing the list releases the register its facades held.
+      device.CustomFlagsFacade.Clear();
+      Assert.Equal(0, device.CustomFlagsMemoryMonitor.Length);
     }
 
     [Fact]

@@ -130,6 +130,10 @@ namespace TelneVia.Tests
       device.TSQ_FNS += () => cycle.Set();
       Assert.Equal(1, device.StartMeasurement(true));
       Assert.Throws<InvalidOperationException>(() => device.MeasurementUpdate());
+      // A register read while the thread polls the stream gets its own reply.
+      chip.Ram[0xC5] = 0x12345678;
+      for (int i = 0; i < 3000; i++)
+        Assert.Equal(0x12345678u, device.PicoProgInterface.Read(0x7A, (ushort) 0xC5, 4).ToUInt32());
 
       Ultrasonic(chip, 20, 19, 130, 110);
       Assert.True(cycle.WaitOne(5000));

@@ -58,7 +58,7 @@ namespace TelneVia.Common.Controls
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             EnumFlagComboBox obj = d as EnumFlagComboBox;
-            if(obj == null || e.NewValue == e.OldValue || e.NewValue == null || !e.NewValue.GetType().IsEnum || !obj.Flag.GetType().IsEnum)
+            if(obj == null || e.NewValue == e.OldValue || e.NewValue == null || !e.NewValue.GetType().IsEnum || !(obj.Flag is Enum))
                 return;
 
             // HasFlag is true only when every bit of Flag is set in the value. A Flag whose value

@@ -28,7 +28,7 @@ namespace TelneVia.Common.Controls
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             EnumFlagRadioButton obj = d as EnumFlagRadioButton;
-            if(obj == null || e.NewValue == e.OldValue || !e.NewValue.GetType().IsEnum || !obj.Flag.GetType().IsEnum)
+            if(obj == null || e.NewValue == e.OldValue || !(e.NewValue is Enum) || !(obj.Flag is Enum))
                 return;
 
             // Setting the inner radio button raises Checked or Unchecked, which re-enters

@@ -42,9 +42,10 @@ namespace TelneVia.Common.Converters
         // Private Methods
         private string getDisplayName(object obj, bool flagState)
         {
-            // Looks up the field named by ToString, so a combined flags value with no single field
-            // gives a null field here.
-            var attributes = (DescriptionAttribute)Attribute.GetCustomAttribute(obj.GetType().GetField(obj.ToString()), typeof(DescriptionAttribute));
+            // Looks up the field named by ToString; a combined flags value with no single field
+            // has no description and falls through to the naming convention below.
+            var field = obj.GetType().GetField(obj.ToString());
+            var attributes = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
 
             if (attributes != null && !string.IsNullOrWhiteSpace(attributes.Description))
             {

@@ -47,8 +47,8 @@ namespace TelneVia.Common.Services
             messagePre = string.IsNullOrEmpty(messagePre) ? "" : messagePre + Environment.NewLine + Environment.NewLine;
             messagePost = string.IsNullOrEmpty(messagePost) ? "" : Environment.NewLine + Environment.NewLine + messagePost;
 
-            // Prevent message from exceeding 1024 characters
-            var outputExMessageMaxLength = Math.Max(256, 1024 - (messagePre.Length + messagePost.Length));
+            // Prevent message from exceeding 1024 characters, the ellipsis of a cut message included
+            var outputExMessageMaxLength = Math.Max(256, 1024 - 3 - (messagePre.Length + messagePost.Length));
             var outputExMessage = SanitizeMessage(ex.Message, outputExMessageMaxLength);
 
             var message = messagePre + outputExMessage + messagePost;

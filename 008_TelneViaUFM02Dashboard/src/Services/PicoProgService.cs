@@ -511,8 +511,9 @@ namespace TelneVia.UFM02Dashboard.Services
                 timerCheckCommunication.Stop();
                 timerCheckIoInterfaceType.Stop();
 
-                // Internal and InternalHighPerformance use the internal timer; any other mode
-                // counts as external.
+                // Internal polls from this service's timer; any other mode counts as external and
+                // lets the chip object's own thread update (InternalHighPerformance with its high
+                // performance timer, which only that thread uses).
                 bool externalMode = timerMode != MeasurementTimerMode.Internal;
                 bool highPerformance = timerMode == MeasurementTimerMode.InternalHighPerformance;
 

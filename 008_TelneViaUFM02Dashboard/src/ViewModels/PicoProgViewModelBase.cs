@@ -173,9 +173,10 @@ namespace TelneVia.UFM02Dashboard.ViewModels
 
         /// <summary>
         /// Initialized before the constructor body runs, so it exists when collection
-        /// synchronization is enabled.
+        /// synchronization is enabled. It is the lock the device manager holds while it changes
+        /// the list.
         /// </summary>
-        private object devicesLock = new object();
+        private object devicesLock = PicoProgInterface.SharedDeviceManager.DeviceChangeEventSemaphore;
 
         #endregion Private Fields
 
@@ -194,11 +195,12 @@ namespace TelneVia.UFM02Dashboard.ViewModels
 
             PicoProgInfo = PicoProgService.GetPicoProgInfo();
             DeviceInterface = PicoProgService.GetDeviceInterface();
+            IsMeasuring = PicoProgService.GetIsMeasuring();
             // The as cast yields null if the service returns another list type, and
             // EnableCollectionSynchronization then throws.
             PicoProgDevices = PicoProgService.GetPicoProgDevices() as ObservableCollection<PicoProgInterface>;
 
-            // Lets the service change the device list from a background thread while bound
+            // Lets the device manager change the list from a background thread while bound
             // controls lock on devicesLock.
             BindingOperations.EnableCollectionSynchronization(PicoProgDevices, devicesLock);
         }

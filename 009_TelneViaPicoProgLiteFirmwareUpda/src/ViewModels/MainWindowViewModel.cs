@@ -10,6 +10,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 using static TelneVia.Usb.PicoProgInterface;
@@ -115,7 +116,7 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
                 };
                 try
                 {
-                    Process installDriverProc = new Process() { StartInfo = procInfo };
+                    using Process installDriverProc = new Process() { StartInfo = procInfo };
                     bool started = installDriverProc.Start();
                     Log.Info($"STM32 driver install process started: {started}");
                     installDriverProc.WaitForExit();
@@ -254,7 +255,7 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
                 try
                 {
                     procInfo.Arguments = "-l usb";
-                    Process checkProcess = new Process() { StartInfo = procInfo };
+                    using Process checkProcess = new Process() { StartInfo = procInfo };
                     bool started = checkProcess.Start();
                     Log.Info($"PicoProgLite FW Update bootloader check started: {started}");
                     // Reads all output before waiting for exit, so a full output pipe cannot stall
@@ -304,7 +305,7 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
                 };
                 try
                 {
-                    Process downloadProcess = new Process() { StartInfo = procInfo };
+                    using Process downloadProcess = new Process() { StartInfo = procInfo };
                     // The handler is attached before Start so no line is missed;
                     // BeginOutputReadLine then feeds it asynchronously while WaitForExit blocks.
                     downloadProcess.OutputDataReceived += FirmwareUpdateOutputHandler;
@@ -361,9 +362,9 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
                     {
                         FirmwareDownloadStarted = false;    // skip progress
                     }
-                    else if (newText.Contains("%"))
+                    else if (int.TryParse(Regex.Match(newText, @"(\d+)\s*%", RegexOptions.RightToLeft).Groups[1].Value, out int percent))
                     {
-                        FirmwareDownloadProgress = 0;
+                        FirmwareDownloadProgress = percent;
                     }
                 }
 

@@ -35,7 +35,7 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
         }
 
         internal IPicoProgService PicoProgService { get; private set; }
-        private object devicesLock = new object();
+        private object devicesLock = PicoProgInterface.SharedDeviceManager.DeviceChangeEventSemaphore;
 
 
         private DelegateCommand enablePicoProgLiteBootloaderCommand;
@@ -52,8 +52,8 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
 
             PicoProgInterface = PicoProgService.GetPicoProgInterface();
             PicoProgDevices = PicoProgService.GetPicoProgDevices() as ObservableCollection<PicoProgInterface>;
-            // Lets WPF bind the device list while the service changes it from other threads, using
-            // the same lock.
+            // Lets WPF bind the device list while the device manager changes it from other
+            // threads, using the lock the manager holds.
             BindingOperations.EnableCollectionSynchronization(PicoProgDevices, devicesLock);
         }
 

@@ -548,11 +548,11 @@ namespace TelneVia.Usb
                             
                             if (useHighPerformanceTimer)
                             {
-                                pp.AccurateSleep(1);
+                                highPerformanceTimerContext = pp.AccurateSleep(delay, highPerformanceTimerContext);
                             }
                             else
                             {
-                                highPerformanceTimerContext = pp.AccurateSleep(delay, highPerformanceTimerContext);
+                                pp.AccurateSleep(1);
                             }
                         }
                     }
@@ -560,7 +560,11 @@ namespace TelneVia.Usb
                     {
                         // we should be silently...
                     }
-                    catch (Exception) { }
+                    catch (Exception)
+                    {
+                        // A failed read ends the thread; the caller learns of it as a lost chip.
+                        Disconnected?.Invoke();
+                    }
                 });
                 MeasurementThread.Start();
             }
@@ -711,9 +715,9 @@ namespace TelneVia.Usb
 
                 CalibrateHSC();
 
-                // The threshold is the nominal 7.733248 MHz clock. Anything above it maps to an 8
-                // MHz guess, and anything at or below it maps to 4 MHz.
-                if (HCC > 7.733248E6)
+                // The threshold lies halfway between the nominal 7.733248 MHz and 3.86624 MHz
+                // clocks. Anything above it maps to an 8 MHz guess, and anything else to 4 MHz.
+                if (HCC > (7.733248E6 + 3.86624E6) / 2)
                 {
                     // we likely have a 7.733248MHz internal clock as source
                     GuessedHSOFrequnecy = 8000000u;
@@ -744,7 +748,7 @@ namespace TelneVia.Usb
 
                 // we have a 3rd internal clock value at 3.56MHz, but this setting had never been used in the past.
                 // So there is no reason to check this range here.
-                if (HCC > 7.733248E6)
+                if (HCC > (7.733248E6 + 3.86624E6) / 2)
                 {
                     // we likely have a 7.733248MHz internal clock as source
                     GuessedHSOFrequnecy = 8000000u;

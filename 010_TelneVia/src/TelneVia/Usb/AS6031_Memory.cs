@@ -710,6 +710,8 @@ namespace TelneVia.Usb
                     lock (items)
                     {
                         items.Remove(m);
+                        if (m is DWord)
+                            ((DWord)m).PropertyChanged -= DWord_PropertyChanged;
                         isDirty = true;
                     }
                 }

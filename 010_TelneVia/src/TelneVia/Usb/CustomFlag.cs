@@ -48,10 +48,7 @@ namespace TelneVia.Usb
                 init();
             }
 
-            /// <summary>
-            /// This constructor skips init, so Value is not tied to interpretAs changes.
-            /// </summary>
-            public CustomFlag(ushort number, string name, string displayName, bool interpretAs) : base()
+            public CustomFlag(ushort number, string name, string displayName, bool interpretAs) : this()
             {
                 this.Number = number;
                 this.name = name;

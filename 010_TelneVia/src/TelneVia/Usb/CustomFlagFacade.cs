@@ -54,7 +54,7 @@ namespace TelneVia.Usb
                 // 0 means no register is connected; connectRegister treats address 0 as disconnect
                 // only.
                 get { return register == null ? (ushort) 0 : register.Address; }
-                set { connectRegister(value); }
+                set { lock (memoryGroup.items) connectRegister(value); }
             }
 
             /// <summary>
@@ -65,7 +65,7 @@ namespace TelneVia.Usb
                 // Returns 0 when no flag is connected, which cannot be told apart from a real bit
                 // 0.
                 get { return flag == null ? (ushort) 0 : flag.Number; }
-                set { connectFlag(value); }
+                set { lock (memoryGroup.items) connectFlag(value); }
             }
             /// <summary>
             /// This is the Name of the flag used by this facade.
@@ -155,14 +155,17 @@ namespace TelneVia.Usb
 
             internal void init(ushort addr, ushort n, bool incrementReferenceCounters = false)
             {
-                connectRegister(addr);
-                connectFlag(n);
-                if (incrementReferenceCounters == false)
+                lock (memoryGroup.items)
                 {
-                    if (register != null)
-                        register.referenceCount--;
-                    if (flag != null)
-                        flag.referenceCount--;
+                    connectRegister(addr);
+                    connectFlag(n);
+                    if (incrementReferenceCounters == false)
+                    {
+                        if (register != null)
+                            register.referenceCount--;
+                        if (flag != null)
+                            flag.referenceCount--;
+                    }
                 }
             }
 
@@ -173,8 +176,7 @@ namespace TelneVia.Usb
             /// </summary>
             ~CustomFlagFacade()
             {
-                // The finalizer runs on the finalizer thread and touches the memory group without
-                // taking its lock.
+                // The finalizer runs on the finalizer thread; Dispose takes the memory group's lock.
                 Dispose();
             }
 
@@ -189,7 +191,11 @@ namespace TelneVia.Usb
             /// </summary>
             public void Dispose()
             {
-                disconnectRegister();
+                if (register == null)
+                    return;
+                // The shared counts and the memory group change only under the group's lock.
+                lock (memoryGroup.items)
+                    disconnectRegister();
             }
 
             private void disconnectRegister()

@@ -33,6 +33,16 @@ namespace TelneVia.Usb
             }
 
             /// <summary>
+            /// Clearing raises a Reset without the old items, so they are disposed here first.
+            /// </summary>
+            protected override void ClearItems()
+            {
+                foreach (CustomFlagFacade o in this)
+                    o.Dispose();
+                base.ClearItems();
+            }
+
+            /// <summary>
             /// Fills the collection with all items found in the memory group given.
             /// </summary>
             /// <param name="memoryGroup">The memory group where the custom flags live in (usually the action group of the chip).</param>

@@ -87,8 +87,8 @@ namespace TelneVia.Usb
                     if (!ok)
                     {
                         ok = RemoveFlag(flag.Number);
-                        OnPropertyChanged("Flags");
                     }
+                    OnPropertyChanged("Flags");
                 }
 
                 return ok;

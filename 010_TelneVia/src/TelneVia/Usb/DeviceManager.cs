@@ -20,7 +20,10 @@ namespace TelneVia.Usb
     /// </summary>
     protected List<T> Zombies { get; } = new List<T>();
 
-    private object DeviceChangeEventSemaphore = new object();
+    /// <summary>
+    /// Held while a scan changes Devices; views that read Devices from another thread take it too.
+    /// </summary>
+    public object DeviceChangeEventSemaphore { get; } = new object();
 
     protected DeviceManager()
     {

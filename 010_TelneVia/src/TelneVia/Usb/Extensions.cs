@@ -64,14 +64,14 @@ namespace TelneVia.Usb
             return BitConverter.ToUInt32(b, startIndex);
         }
         /// <summary>
-        /// Reverses 4 bytes if at least 3 remain after startIndex, otherwise 2; for a byte-based
-        /// enum the value then comes from the reversed buffer's first byte.
+        /// Reads as many bytes as the enum's underlying type holds, big-endian like the other
+        /// readers; further bytes after them are left alone.
         /// </summary>
         public static T ToEnum<T>(this byte[] b, int startIndex = 0)
         {
             if (BitConverter.IsLittleEndian)
             {
-                int len = (b.Length - startIndex) > 2 ? 4 : 2;
+                int len = System.Runtime.InteropServices.Marshal.SizeOf(Enum.GetUnderlyingType(typeof(T)));
                 b = Reverse(b, startIndex, len);
                 startIndex = 0;
             }

@@ -132,10 +132,6 @@ namespace TelneVia.Usb
                                     break;
                                 }
                             }
-                            // This clears the pending-change mark as soon as its bytes are staged,
-                            // before the device write below has run.
-                            if (m is ConfigurationRegisterMemory)
-                                (m as ConfigurationRegisterMemory).IsDirty = false;
                         }
 
                         // write all data from the cluster data to the device
@@ -145,6 +141,10 @@ namespace TelneVia.Usb
                             // chunk is needed and bytes between chunks are not touched.
                             device.Write((ushort)(c.start / 4), c.data, 0xFFFF);
                         }
+                        // The pending-change marks are cleared only once every write has run.
+                        foreach (Memory m in items)
+                            if (m is ConfigurationRegisterMemory)
+                                (m as ConfigurationRegisterMemory).IsDirty = false;
                     }
                 }
 

@@ -80,6 +80,10 @@ namespace TelneVia.Usb
                 {
                   device.Revive(uDevice);
                 }
+                else
+                {
+                  uDevice.Close();
+                }
               }
             }
 

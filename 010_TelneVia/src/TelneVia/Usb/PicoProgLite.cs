@@ -153,8 +153,12 @@ namespace TelneVia.Usb
 
     public override string ReadPicoProgFirmwareVersion()
     {
-      Write(TargetDevice.PPLite, Command.ReadFWVersion);
-      var vBytes = ContinousSafeRead(3);
+      byte[] vBytes;
+      lock (this)
+      {
+        Write(TargetDevice.PPLite, Command.ReadFWVersion);
+        vBytes = ContinousSafeRead(3);
+      }
       if (vBytes != null && vBytes.Length == 3)
       {
         return String.Format("{0}.{1}.{2}", vBytes[0], vBytes[1], vBytes[2]);
@@ -388,10 +392,14 @@ namespace TelneVia.Usb
     public override byte[] Read(UInt16 value, object index, UInt16 len)
     {
       Byte[] opcode = GenOpcode(value, index);
-      // len goes into the header as the expected reply length.
-      Write(TargetDevice.GP31_40, Command.ReadData, opcode, len);
+      // Request and reply are taken together, so a ContinuousRead poller cannot take the reply.
+      lock (this)
+      {
+        // len goes into the header as the expected reply length.
+        Write(TargetDevice.GP31_40, Command.ReadData, opcode, len);
 
-      return ContinousSafeRead(len);
+        return ContinousSafeRead(len);
+      }
     }
 
     private Byte[] magic1 = new byte[] {0xC1, 0xAA};

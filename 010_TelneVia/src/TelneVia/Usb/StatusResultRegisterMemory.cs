@@ -189,6 +189,7 @@ namespace TelneVia.Usb
                 SRR_GPI = data.ToEnum<GeneralPurposeInFlags>(offset += 4);
                 SRR_HCC_VAL = data.ToUInt32(offset += 4);
                 SRR_VCC_VAL = data.ToUInt32(offset += 4);
+                LP_MODE = SRR_GPI.HasFlag(GeneralPurposeInFlags.LP_MODE);
             }
 
             /// <summary>

@@ -85,16 +85,17 @@ namespace TelviTia.Data
                 {
                     foreach (var o in otherProperties)
                     {
-                        // Only the dependent name is removed; the source key stays even when its
-                        // list is empty.
-                        if (propMap.ContainsKey(o))
-                            propMap[o].Remove(property);
+                        // A source key goes once its last dependent name is removed.
+                        if (propMap.ContainsKey(o) && propMap[o].Remove(property) && propMap[o].Count == 0)
+                            propMap.Remove(o);
                     }
 
-                    if (propMap.Count == 0)
+                    // A target with nothing left connected is dropped and no longer listened to.
+                    if (propMap.Count == 0 && target != null)
                     {
                         var r = ConnectedProperties.SingleOrDefault(p => p.Key.Target == target);
                         ConnectedProperties.Remove(r);
+                        target.PropertyChanged -= ConnectedPropertyChanged;
                     }
                 }
             }

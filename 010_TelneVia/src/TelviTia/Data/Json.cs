@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Web.Script.Serialization;
@@ -57,13 +58,14 @@ namespace TelviTia.Data
 
         /// <summary>
         /// Writes public properties except those marked ScriptIgnore, and drops null values. Only
-        /// types in this assembly are covered; other types still serialize with nulls.
+        /// classes in this assembly are covered; other types still serialize with nulls, and they
+        /// deserialize as they would without the converter.
         /// </summary>
         class NullPropertiesConverter : JavaScriptConverter
         {
             public override object Deserialize(IDictionary<string, object> dictionary, Type type, JavaScriptSerializer serializer)
             {
-                throw new NotImplementedException();
+                return new JavaScriptSerializer().ConvertToType(dictionary, type);
             }
 
             public override IDictionary<string, object> Serialize(object obj, JavaScriptSerializer serializer)
@@ -73,8 +75,8 @@ namespace TelviTia.Data
 
                 foreach (var prop in properties)
                 {
-                    var ignore = prop.IsDefined(typeof(ScriptIgnoreAttribute), true);
-                    var value = prop.GetValue(obj, BindingFlags.Public, null, null, null);
+                    var ignore = prop.IsDefined(typeof(ScriptIgnoreAttribute), true) || prop.GetIndexParameters().Length > 0;
+                    var value = ignore ? null : prop.GetValue(obj, BindingFlags.Public, null, null, null);
 
                     if (value != null && !ignore)
                         result.Add(prop.Name, value);
@@ -84,7 +86,7 @@ namespace TelviTia.Data
 
             public override IEnumerable<Type> SupportedTypes
             {
-                get { return GetType().Assembly.GetTypes(); }
+                get { return GetType().Assembly.GetTypes().Where(t => t.IsClass); }
             }
         }
     }

@@ -49,6 +49,8 @@ namespace TelneVia.Usb.Hid {
         }
 
         private void AutoRemoveTimer_Elapsed(object sender, ElapsedEventArgs e) {
+            // The device lock is taken first, in the order the removal handler takes both.
+            lock (DeviceChangeEventSemaphore)
             lock (AutoRemoveList) {
                 foreach (ENS160 deleteEns160 in AutoRemoveList) {
                     FreeZombie(deleteEns160);

@@ -3,6 +3,7 @@ using System.Text;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace TelviTia.min.Data {
@@ -50,16 +51,16 @@ namespace TelviTia.min.Data {
 
         private class NullPropertiesConverter : JavaScriptConverter {
             public override object Deserialize(IDictionary<string, object> dictionary, Type type, JavaScriptSerializer serializer) {
-                throw new NotSupportedException();
+                return new JavaScriptSerializer().ConvertToType(dictionary, type);
             }
 
             public override IDictionary<string, object> Serialize(object obj, JavaScriptSerializer serializer) {
                 var result = new Dictionary<string, object>();
-                // Only public properties are read, and values that are null or marked ScriptIgnore
-                // are left out.
+                // Only public properties are read, and values that are null or marked ScriptIgnore,
+                // and indexers, are left out.
                 foreach (var propertyInfo in obj.GetType().GetProperties()) {
-                    var ignoreSerialization = propertyInfo.IsDefined(typeof(ScriptIgnoreAttribute), true);
-                    var value = propertyInfo.GetValue(obj, BindingFlags.Public, null, null, null);
+                    var ignoreSerialization = propertyInfo.IsDefined(typeof(ScriptIgnoreAttribute), true) || propertyInfo.GetIndexParameters().Length > 0;
+                    var value = ignoreSerialization ? null : propertyInfo.GetValue(obj, BindingFlags.Public, null, null, null);
                     if (value != null && !ignoreSerialization) {
                         result.Add(propertyInfo.Name, value);
                     }
@@ -68,9 +69,10 @@ namespace TelviTia.min.Data {
             }
 
             /// <summary>
-            /// Applies only to types declared in this assembly, so other types serialize normally.
+            /// Applies only to classes declared in this assembly, so other types, enums and structs
+            /// among them, serialize normally.
             /// </summary>
-            public override IEnumerable<Type> SupportedTypes => GetType().Assembly.GetTypes();
+            public override IEnumerable<Type> SupportedTypes => GetType().Assembly.GetTypes().Where(t => t.IsClass);
         }
     }
 }
