@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using SimulatedHardware;
 using TelneVia.Usb;
 using TelviTia.Data;
@@ -178,6 +179,22 @@ namespace TelneVia.Tests
       // Clearing the list releases the register its facades held.
       device.CustomFlagsFacade.Clear();
       Assert.Equal(0, device.CustomFlagsMemoryMonitor.Length);
+
+      // Facades that nobody disposes are finalized without throwing and release their register.
+      // The group is followed through the finalizers: its registers keep the facades alive.
+      WeakReference group = null;
+      var thread = new Thread(() =>
+      {
+        var memoryGroup = new AS6031.Memory.MemoryGroup(device);
+        group = new WeakReference(memoryGroup, true);
+        new AS6031.CustomFlagFacade(memoryGroup) { RegisterAddress = 0x41, Number = 7 };
+        new AS6031.CustomFlagFacade(memoryGroup) { RegisterAddress = 0x41, Number = 1 };
+      });
+      thread.Start();
+      thread.Join();
+      GC.Collect();
+      GC.WaitForPendingFinalizers();
+      Assert.Equal(0, ((AS6031.Memory.MemoryGroup) group.Target).Length);
     }
 
     [Fact]

@@ -119,9 +119,9 @@ namespace TelviTia.Data
         void ConnectedPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Runs backwards so RemoveAt does not shift entries still to visit. Dead targets are
-            // pruned only here, when some target raises an event. Entry 0 is alive while this
-            // runs.
-            for (int i = ConnectedProperties.Count - 1; i >= 0; i--)
+            // pruned only here, when some target raises an event. Entry 0 is this object itself,
+            // which no target raises; it is skipped, as its reference is dead while a finalizer runs.
+            for (int i = ConnectedProperties.Count - 1; i > 0; i--)
             {
                 if (!ConnectedProperties[i].Key.IsAlive)
                     ConnectedProperties.RemoveAt(i);
