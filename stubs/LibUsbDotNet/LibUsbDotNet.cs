@@ -1,4 +1,4 @@
-// Stand-in for the LibUsbDotNet package, which is not served here: the members that 010 calls,
+// Stand-in for the LibUsbDotNet package, which is not served here: the members that TelneVia calls,
 // over the simulated PicoProg adapters on SimulatedBus (simulated hardware).
 using System.Linq;
 using LibUsbDotNet.Main;

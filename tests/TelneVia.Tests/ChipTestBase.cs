@@ -16,7 +16,7 @@ namespace TelneVia.Tests
     private readonly List<object> attached = new List<object>();
 
     /// <summary>
-    /// Attaches a simulated adapter carrying chip and binds an AS6031 to it, as 008 does.
+    /// Attaches a simulated adapter carrying chip and binds an AS6031 to it, as the dashboard does.
     /// </summary>
     protected AS6031 Bind(SimulatedAS6031 chip, bool lite = false)
     {
