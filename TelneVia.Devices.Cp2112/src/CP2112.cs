@@ -68,11 +68,11 @@ namespace TelneVia.Devices.Cp2112 {
             // Speed, timeout, retries and pull-up delay are packed with their bytes reversed, so
             // on a little-endian host they go out most significant byte first. 100000 becomes 00
             // 01 86 A0.
-            byte[] SMBusConfiguration = new byte[] { 0x06, speed[3], speed[2], speed[1], speed[0], slave, AutoSendRead, 
+            byte[] SMBusConfiguration = new byte[] { (byte)ReportIDs.GET_SET_SM_BUS_CONFIGURATION, speed[3], speed[2], speed[1], speed[0], slave, AutoSendRead, 
                 timeout[1], timeout[0], retries[1], retries[0], noautosend, pullupdelay[1], pullupdelay[0] };
-            byte[] locks = new byte[] { 0x02, 0x1F, 0x00, 0x06, 0x00 };
+            byte[] gpioConfiguration = new byte[] { (byte)ReportIDs.GET_SET_GPIO_CONFIGURATION, 0x1F, 0x00, 0x06, 0x00 };
             device.WriteFeatureData(SMBusConfiguration);
-            device.WriteFeatureData(locks);
+            device.WriteFeatureData(gpioConfiguration);
         }
 
         private byte[] Read(ushort len) {
@@ -171,8 +171,8 @@ namespace TelneVia.Devices.Cp2112 {
                     byte[] reset = { (byte)ReportIDs.RESET_DEVICE, 0x01 };
                     device.Write(reset);
                 }
-                // The bridge is given 1 ms after the reset report before Init resends the bus
-                // configuration and lock bytes, which a reset would otherwise leave at their
+                // The bridge is given 1 ms after the reset report before Init resends the SMBus
+                // and GPIO configuration, which a reset would otherwise leave at their
                 // defaults.
                 ts.AccurateSleep(1);
                 Init();
@@ -223,8 +223,8 @@ namespace TelneVia.Devices.Cp2112 {
                     request1.InsertBytes(len, 2);
                     // Writes a single register-address byte, t_addr, before the read; the rest of
                     // the 21-byte report stays zero.
-                    request1[4] = (byte)(1);
-                    request1[5] = (byte)(t_addr);
+                    request1[4] = 1;
+                    request1[5] = t_addr;
                     device.Write(request1);
                 }
                 if (FastMode)
