@@ -69,7 +69,7 @@ namespace TelneVia.Devices.Ens16x
             this.newline = newline;
 
             uuid = GenUuid();
-            FolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString(), "#Ens160Dashboard");
+            FolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "#Ens160Dashboard");
             Name = device?.ChipType.ToString();
             
             // Links CurrentFilePath to the properties it is built from, so it raises change
@@ -89,7 +89,7 @@ namespace TelneVia.Devices.Ens16x
             loc_Head.Add("T [°C]");
             loc_Head.Add("AQI-U");
             // The header must list the same columns, in the same order, as Row(). AQI-S exists
-            // only on ENS161, and line 186 adds its value under the same condition.
+            // only on ENS161, and Row() adds its value under the same condition.
             if (device.ChipType == ChipTypeIdentifier.ENS161) { loc_Head.Add("AQI-S"); }
             loc_Head.Add("Data Status");
 
@@ -103,7 +103,7 @@ namespace TelneVia.Devices.Ens16x
             try { return device.Serial + "_" + DateTime.Now.Ticks; } catch { return null; }
         }
 
-        private DateTime updateInterval = DateTime.Now;
+        private DateTime lastUpdate = DateTime.Now;
 
         private  StreamWriter _OutStreamWriter;
         private string currentStreamWriterPath = null;
@@ -190,8 +190,8 @@ namespace TelneVia.Devices.Ens16x
             List<string> row = new List<string>();
 
             var now = DateTime.Now;
-            row.Add($"{new DateTimeOffset(now).ToUnixTimeSeconds().ToString()}".ToString(Locale));
-            row.Add($"{now.ToString("o", Locale)}");
+            row.Add(new DateTimeOffset(now).ToUnixTimeSeconds().ToString());
+            row.Add(now.ToString("o", Locale));
             row.Add(((long)device.RS0).ToString(Locale));
             row.Add(((long)device.RS1).ToString(Locale));
             row.Add(((long)device.RS2).ToString(Locale));
@@ -200,7 +200,7 @@ namespace TelneVia.Devices.Ens16x
             row.Add(((long)device.TVOC).ToString(Locale));
             // N1 gives one decimal, e.g. 45.26 becomes "45.3", or "45,3" with de-DE.
             row.Add(device.RelativeHumidity.ToString("N1", Locale));
-            row.Add(( device.Temperature).ToString("N1", Locale));
+            row.Add(device.Temperature.ToString("N1", Locale));
             row.Add(((byte)device.AQIU).ToString(Locale));
             if (device.ChipType == ChipTypeIdentifier.ENS161) { row.Add(((long)device.AQIS).ToString(Locale)); }
             // The status byte is written as two hex digits, e.g. 10 becomes "0x0A".
@@ -248,9 +248,9 @@ namespace TelneVia.Devices.Ens16x
                     var now = DateTime.Now;
                     // The check is strictly greater, so with Interval 5 the rows are more than 5
                     // seconds apart.
-                    if((now - updateInterval).TotalSeconds > Interval)
+                    if((now - lastUpdate).TotalSeconds > Interval)
                     {
-                        updateInterval = now;
+                        lastUpdate = now;
                         OutStreamWriter.Write(Format(Row()));
                     }
                 }
