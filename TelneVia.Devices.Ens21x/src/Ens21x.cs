@@ -112,7 +112,7 @@ namespace TelneVia.Devices.Ens21x
             /// </summary>
             public static Ens21x GetUnmanagedDevice(I2cProtocol ioDevice)
             {
-                byte[] slaveAdressList = new byte[] {
+                byte[] slaveAddressList = new byte[] {
             I2CSlaveAddress.Ens210,
             I2CSlaveAddress.Ens211,
             I2CSlaveAddress.Ens212,
@@ -124,7 +124,7 @@ namespace TelneVia.Devices.Ens21x
                 // collide with a real hit.
                 byte sa = 0xFF;
 
-                foreach (byte saTest in slaveAdressList)
+                foreach (byte saTest in slaveAddressList)
                 {
                     if (ioDevice.Probe(saTest))
                     {
@@ -199,22 +199,22 @@ namespace TelneVia.Devices.Ens21x
 
         internal static ChipTypeIdentifier GetChipType(IOReadWrite d)
         {
-            byte[] response = d.Read(0, 2);
+            byte[] response = d.Read((ushort)RegisterAddress.PART_ID, 2);
             // A null response is treated as 0 so it lands on ChipTypeIdentifier.None and triggers
             // the wake-up retry below.
             ChipTypeIdentifier id = (ChipTypeIdentifier)(response == null ? 0 : response.ToUInt16());
             if (id == ChipTypeIdentifier.None)
             {
                 // try to wake up the device
-                d.Write(0x10, new byte[1] { 0x00 });
+                d.Write((ushort)RegisterAddress.SYS_CTRL, new byte[1] { (byte)Command.LOW_POWER_DISABLE });
                 Thread.Sleep(10);
 
-                response = d.Read(0, 2);
+                response = d.Read((ushort)RegisterAddress.PART_ID, 2);
                 id = (ChipTypeIdentifier)(response == null ? 0 : response.ToUInt16());
 
                 // Puts the chip back into low power after the retry, whether or not the second
                 // read succeeded.
-                d.Write(0x10, new byte[1] { 0x01 });
+                d.Write((ushort)RegisterAddress.SYS_CTRL, new byte[1] { (byte)Command.LOW_POWER_ENABLE });
             }
 
             return id;
@@ -583,10 +583,10 @@ namespace TelneVia.Devices.Ens21x
             }
         }
 
-        public override int StartMeasurement(bool updateInternal = false, int targetInterval = 1000, bool highAccruacy = false)
+        public override int StartMeasurement(bool updateInternal = false, int targetInterval = 1000, bool highAccuracy = false)
         {
             Logger.Start();
-            base.StartMeasurement(updateInternal, targetInterval, highAccruacy);
+            base.StartMeasurement(updateInternal, targetInterval, highAccuracy);
 
             return targetInterval;
         }
@@ -633,7 +633,7 @@ namespace TelneVia.Devices.Ens21x
 
         }
 
-        public byte[] ReadTemparatureAndHumidity(bool calcCompensationData = false)
+        public byte[] ReadTemperatureAndHumidity(bool calcCompensationData = false)
         {
             if (IsZombie)
             {
@@ -678,7 +678,7 @@ namespace TelneVia.Devices.Ens21x
             else {
                 
                 SingleShotMeasure();
-                ReadTemparatureAndHumidity();
+                ReadTemperatureAndHumidity();
                 InvokeNewData();
                 Logger.Update();
             }
