@@ -259,7 +259,7 @@ namespace TelneVia.Devices.Ens220
 
 		byte SingleShotMode;
 		UInt16 MeasurementTimeSingleShot;
-		public override int StartMeasurement( bool updateInternal = true, int targetInterval = 10, bool highAccruacy = true )
+		public override int StartMeasurement( bool updateInternal = true, int targetInterval = 10, bool highAccuracy = true )
 		{
 			FirstIteration = true;
 			SingleShotMode = (byte)( Settings.SingleShotMode | (byte)(ModeConfiguration.Start) );
@@ -268,7 +268,7 @@ namespace TelneVia.Devices.Ens220
 			// cannot arrive before the previous result is ready.
 			targetInterval = targetInterval > MeasurementTimeSingleShot ? targetInterval : MeasurementTimeSingleShot;
 			Logger.Start();
-			base.StartMeasurement( updateInternal, targetInterval, highAccruacy );
+			base.StartMeasurement( updateInternal, targetInterval, highAccuracy );
 			return targetInterval;
 		}
 
@@ -286,7 +286,7 @@ namespace TelneVia.Devices.Ens220
 			}
 		}
 
-		internal bool ReadTemparatureAndPressure( DataStatus dataStatus = DataStatus.None, UInt16 retry = 3, UInt16 retyDelay = 1 )
+		internal bool ReadTemperatureAndPressure( DataStatus dataStatus = DataStatus.None, UInt16 retry = 3, UInt16 retryDelay = 1 )
 		{
 			// The caller can pass a status it already holds. If that status contains every
 			// configured sensor flag, polling DATA_STAT is skipped. Otherwise up to `retry` polls
@@ -307,7 +307,7 @@ namespace TelneVia.Devices.Ens220
 				dataStatus = (DataStatus)Read( RegisterAddress.DATA_STAT )[0];
 				ready = dataStatus != 0;
 				retry--;
-				if ( !ready ) AccurateSleep( retyDelay );
+				if ( !ready ) AccurateSleep( retryDelay );
 			}
 
 			if ( ready )
@@ -335,7 +335,7 @@ namespace TelneVia.Devices.Ens220
 				// result replaces this device's readiness, so both sensors must deliver for the
 				// call to succeed.
 				if ( CoDevice != null && !CoDevice.IsZombie )
-					ready = CoDevice.ReadTemparatureAndPressure( DataStatus.None );
+					ready = CoDevice.ReadTemperatureAndPressure( DataStatus.None );
 			}
 			return ready;
 		}
@@ -354,7 +354,7 @@ namespace TelneVia.Devices.Ens220
 
 			SingleShotMeasure();
 			DateTime now = DateTime.Now;
-			if ( ReadTemparatureAndPressure() )
+			if ( ReadTemperatureAndPressure() )
 			{
 				// Auto calibration only happens on the first valid reading after StartMeasurement.
 				// It sets the offset so that HeightDifference begins near zero.
@@ -425,7 +425,7 @@ namespace TelneVia.Devices.Ens220
 				for ( int i = 0; i < pressures.Length; i++ )
 				{
 					SingleShotMeasure();
-					if( ReadTemparatureAndPressure() )
+					if( ReadTemperatureAndPressure() )
 					{
 						temperatureKelvins[i] = TemperatureKelvin;
 						temperatureKelvins2[i] = TemperatureKelvin2;
@@ -454,17 +454,17 @@ namespace TelneVia.Devices.Ens220
 					// Median index over the sorted arrays: failed samples stay as zeros and sort
 					// to the front, so the index skips them. Example with 20 slots and 18 good
 					// samples: 20 - 18 + 9 = 11.
-					int ave = temperatureKelvins.Length - samples + samples/2;
+					int median = temperatureKelvins.Length - samples + samples/2;
 					// Dry-air density equals p / (T * R) with R = 287.0501 J/(kg*K). For example,
 					// 101325 / (293.15 * 287.0501) is about 1.204 kg/m³.
-					double dadOwn = pressures[ave] / (temperatureKelvins[ave] * 287.0501 );
-					double dadOther = pressures2[ave] / (temperatureKelvins2[ave] * 287.0501 );
+					double dadOwn = pressures[median] / (temperatureKelvins[median] * 287.0501 );
+					double dadOther = pressures2[median] / (temperatureKelvins2[median] * 287.0501 );
 					double dad = (dadOwn + dadOther)/2;
 
 					// The hydrostatic relation gives height as pressure difference / (g *
 					// density). For example, a 12 Pa difference at 1.2 kg/m³ gives 12 / (9.80665 *
 					// 1.2), which is about 1.02 m.
-					HeightCalibrationValue = (pressures[ave]-pressures2[ave]) / (9.80665 * dad);
+					HeightCalibrationValue = (pressures[median]-pressures2[median]) / (9.80665 * dad);
 				}
 				else
 				{
@@ -683,7 +683,7 @@ namespace TelneVia.Devices.Ens220
 			H_START = 0x02
 		}
 		[Flags]
-		private enum InterrupStatus : byte
+		private enum InterruptStatus : byte
 		{
 			General = 0x80,
 			Temperature = 0x40,
