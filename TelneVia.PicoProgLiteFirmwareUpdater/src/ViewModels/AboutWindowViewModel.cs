@@ -19,7 +19,7 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
         public DelegateCommand OpenLicenseAgreementCommand => openLicenseAgreementCommand ?? (openLicenseAgreementCommand = new DelegateCommand(ExecuteOpenLicenseAgreementCommand, () => System.IO.File.Exists(licensePath)));
 
         private DelegateCommand openReleaseNotesCommand;
-        public DelegateCommand OpenReleaseNotesCommand => openReleaseNotesCommand ?? (openReleaseNotesCommand = new DelegateCommand(ExecuteOpenReleaseNotesCommandCommand, () => System.IO.File.Exists(releaseNotesPath)));
+        public DelegateCommand OpenReleaseNotesCommand => openReleaseNotesCommand ?? (openReleaseNotesCommand = new DelegateCommand(ExecuteOpenReleaseNotesCommand, () => System.IO.File.Exists(releaseNotesPath)));
 
         private DelegateCommand<string> openWebLinkCommand;
         public DelegateCommand<string> OpenWebLinkCommand => openWebLinkCommand ?? (openWebLinkCommand = new DelegateCommand<string>(ExecuteOpenWebLinkCommand));
@@ -40,7 +40,7 @@ namespace TelneVia.PicoProgLiteFirmwareUpdater.ViewModels
             }
         }
 
-        private void ExecuteOpenReleaseNotesCommandCommand()
+        private void ExecuteOpenReleaseNotesCommand()
         {
             if (System.IO.File.Exists(releaseNotesPath))
             {
