@@ -37,7 +37,7 @@ namespace TelneVia.Usb.Hid {
             // most significant byte first, which holds on a little-endian machine where
             // BitConverter puts the low byte at index 0.
             byte[] cmd_conf_serial = new byte[] {
-                0x06,
+                (byte)ReportIDs.GET_SET_SM_BUS_CONFIGURATION,
                 serial_bitrate[3],
                 serial_bitrate[2],
                 serial_bitrate[1],
@@ -53,8 +53,8 @@ namespace TelneVia.Usb.Hid {
                 0xFF
             };
             // The first byte is the report ID GET_SET_GPIO_CONFIGURATION.
-            byte[] cmd_conf_smbus = new byte[] {
-                0x02,
+            byte[] cmd_conf_gpio = new byte[] {
+                (byte)ReportIDs.GET_SET_GPIO_CONFIGURATION,
                 0x1F,
                 0x00,
                 0x06,
@@ -63,7 +63,7 @@ namespace TelneVia.Usb.Hid {
 
             // Sent on every construction, including when a zombie is revived.
             device.WriteFeatureData(cmd_conf_serial);
-            device.WriteFeatureData(cmd_conf_smbus);
+            device.WriteFeatureData(cmd_conf_gpio);
         }
 
         /// <summary>
@@ -188,14 +188,14 @@ namespace TelneVia.Usb.Hid {
             }
             // ENS210 probing runs only on request.
             if (enableEns210) {
-                var device310Data = this.Read(I2CSlaveAddress.ENS210, new byte[] { ENS_ID_ADDRESS }, 2);
-                if (device310Data != null && device310Data.ToUInt16(0) == ChipTypeIdentifier.ENS210) {
+                var device210Data = this.Read(I2CSlaveAddress.ENS210, new byte[] { ENS_ID_ADDRESS }, 2);
+                if (device210Data != null && device210Data.ToUInt16(0) == ChipTypeIdentifier.ENS210) {
                     chipType |= ChipType.ENS210;
-                } else if(device310Data != null) {
+                } else if(device210Data != null) {
                     this.Write(I2CSlaveAddress.ENS210, 0x10, new byte[]{ 0x00});
                     Thread.Sleep(10);
-                    device310Data = this.Read(I2CSlaveAddress.ENS210, new byte[] { ENS_ID_ADDRESS }, 2);
-                    if (device310Data != null && device310Data.ToUInt16(0) == ChipTypeIdentifier.ENS210) {
+                    device210Data = this.Read(I2CSlaveAddress.ENS210, new byte[] { ENS_ID_ADDRESS }, 2);
+                    if (device210Data != null && device210Data.ToUInt16(0) == ChipTypeIdentifier.ENS210) {
                         this.Write(I2CSlaveAddress.ENS210, 0x10, new byte[] { 0x01 });
                         chipType |= ChipType.ENS210;
                     }
