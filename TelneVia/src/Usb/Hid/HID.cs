@@ -70,8 +70,6 @@ namespace TelneVia.Usb.Hid {
         /// </summary>
         /// <returns>Decoded string, trailing null characters removed</returns>
         public string ReadSerialNumber() {
-            /* keep res as byte[] and decode with System.Text.Encoding.Unicode
-             */
             byte[] res;
             device.ReadSerialNumber(out res);
             // The serial number is decoded as UTF-16 and trailing null characters are removed.
@@ -103,7 +101,7 @@ namespace TelneVia.Usb.Hid {
             var length = device.Capabilities.InputReportByteLength;
             // The unmanaged buffer is freed in the finally block, so it is released whether
             // ReadFile succeeds, fails or throws.
-            IntPtr buffer = Marshal.AllocHGlobal((int)length);
+            IntPtr buffer = Marshal.AllocHGlobal(length);
             try {
                 if (device.ReadHandle == IntPtr.Zero)
                     device.OpenDevice();
