@@ -40,14 +40,14 @@ namespace TelviTia.min {
                 // Moving average that keeps 90% of the old value. With 40 stored and a Sleep(1)
                 // that took 15.6 ms, the result is 36 + (15.6 - 1) * 2 * 0.1 = 38.92. It never
                 // falls below 10, or below 5 for Yield.
-                deviation[0] = Math.Max(10, deviation[0] * amp_ + ((double)tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
+                deviation[0] = Math.Max(10, deviation[0] * amp_ + (tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
             }
 
             if (sleepTime > deviation[1]) {
                 System.Threading.Thread.Yield();
                 var tempms = sleepTime;
                 sleepTime = (ms - stopWatch.Elapsed.TotalMilliseconds);
-                deviation[1] = Math.Max(5, deviation[1] * amp_ + ((double)tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
+                deviation[1] = Math.Max(5, deviation[1] * amp_ + (tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
             }
 
             while (true) {
@@ -60,12 +60,12 @@ namespace TelviTia.min {
                     System.Threading.Thread.Sleep(1);
                     var tempms = sleepTime;
                     sleepTime = (ms - stopWatch.Elapsed.TotalMilliseconds);
-                    deviation[0] = Math.Max(10, deviation[0] * amp_ + ((double)tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
+                    deviation[0] = Math.Max(10, deviation[0] * amp_ + (tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
                 } else if (sleepTime > deviation[1]) {
                     System.Threading.Thread.Yield();
                     var tempms = sleepTime;
                     sleepTime = (ms - stopWatch.Elapsed.TotalMilliseconds);
-                    deviation[1] = Math.Max(5, deviation[1] * amp_ + ((double)tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
+                    deviation[1] = Math.Max(5, deviation[1] * amp_ + (tempms - sleepTime - 1) * 2.0 * (1.0 - amp_));
                 } else if (!(sleepTime > 0)) {
                     break;
                 }
