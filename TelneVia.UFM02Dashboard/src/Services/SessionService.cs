@@ -55,9 +55,9 @@ namespace TelneVia.UFM02Dashboard.Services
 							// onto a different chip type.
 							return session.Load(null, false);
 						}
-						catch (TelneViaUsbException scioException)
+						catch (TelneViaUsbException usbException)
 						{
-							if (scioException.Code == TelneViaUsbException.ErrorCode.SESSION_CHIP_TYPE_MISMATCH)
+							if (usbException.Code == TelneViaUsbException.ErrorCode.SESSION_CHIP_TYPE_MISMATCH)
 							{
 								if (DialogService.Confirm(Strings.DialogLoadSessionChipTypeMismatchMessage, Strings.DialogLoadSessionChipTypeMismatchTitle, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes, MessageBoxResult.No))
 								{
@@ -72,7 +72,7 @@ namespace TelneVia.UFM02Dashboard.Services
 							{
 								// Rethrown with throw ex, which resets the stack trace; the outer
 								// catch then logs it and returns false.
-								throw scioException;
+								throw usbException;
 							}
 						}
 					}

@@ -39,7 +39,7 @@ namespace TelneVia.UFM02Dashboard.ViewModels
         /// </summary>
         public DelegateCommand OpenLicenseAgreementCommand => openLicenseAgreementCommand ?? (openLicenseAgreementCommand = new DelegateCommand(ExecuteOpenLicenseAgreementCommand, () => File.Exists(licensePath)));
 
-        public DelegateCommand OpenReleaseNotesCommand => openReleaseNotesCommand ?? (openReleaseNotesCommand = new DelegateCommand(ExecuteOpenReleaseNotesCommandCommand, () => File.Exists(releaseNotesPath)));
+        public DelegateCommand OpenReleaseNotesCommand => openReleaseNotesCommand ?? (openReleaseNotesCommand = new DelegateCommand(ExecuteOpenReleaseNotesCommand, () => File.Exists(releaseNotesPath)));
 
         public DelegateCommand<string> OpenWebLinkCommand => openWebLinkCommand ?? (openWebLinkCommand = new DelegateCommand<string>(ExecuteOpenWebLinkCommand));
 
@@ -71,7 +71,7 @@ namespace TelneVia.UFM02Dashboard.ViewModels
             }
         }
 
-        private void ExecuteOpenReleaseNotesCommandCommand()
+        private void ExecuteOpenReleaseNotesCommand()
         {
             if (File.Exists(releaseNotesPath))
             {
