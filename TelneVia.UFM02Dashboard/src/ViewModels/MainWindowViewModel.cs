@@ -42,10 +42,9 @@ namespace TelneVia.UFM02Dashboard.ViewModels
 		#region Properties
 
         /// <summary>
-        /// Hides the base Title the same way as the EULA view model, by concatenating title and
-        /// version.
+        /// Concatenates title and version, the same way as the EULA view model.
         /// </summary>
-        public new string Title
+        public string Title
         {
             get
             {
