@@ -59,8 +59,7 @@ namespace TelneVia.UFM02Dashboard.ViewModels
 
             foreach (ColorPalette cp in colorPaletteList)
             {
-                // Variants sort descending as strings, so "900" comes before "100"; a suffix of
-                // different width would sort by characters, not value.
+                // Variants sort descending by their number, so 900 comes before 100.
                 cp.Variants = cp.Variants.OrderByDescending(v => v.Variant).ToList();
                 ColorPalettes.Add(cp);
             }
