@@ -11,7 +11,7 @@ namespace TelneVia.Common.Controls
         {
             // Enter pushes Text to the bound source immediately. A box without a binding ignores
             // it.
-            if (e.Key == Key.Return || e.Key == Key.Return)
+            if (e.Key == Key.Enter || e.Key == Key.Return)
             {
                 BindingExpression b = this.GetBindingExpression(TextBox.TextProperty);
                 b?.UpdateSource();
