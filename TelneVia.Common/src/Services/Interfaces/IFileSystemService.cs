@@ -11,8 +11,8 @@ namespace TelneVia.Common.Services.Interfaces
         /// Returns an ObservableCollection, so WPF bindings see items added or removed without
         /// replacing the collection.
         /// </summary>
-        ObservableCollection<string> GetRecentConfigurationFiles(string recentFilePath);
-        ObservableCollection<string> InitializeRecentConfigurationFiles(string recentFilePath = "");
+        ObservableCollection<string> GetRecentConfigurationFiles(string recentFileDir);
+        ObservableCollection<string> InitializeRecentConfigurationFiles(string recentFileDir = "");
         void AddRecentConfigurationFile(string path);
         void ClearRecentConfigurationFiles();
     }
