@@ -11,10 +11,7 @@ namespace TelneVia.Common.Converters
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var visibility = Visibility.Visible;
-            var invertedVisibility = Visibility.Collapsed;
-
-            return (bool)base.Convert(value, targetType, parameter, culture) ? visibility : invertedVisibility;
+            return (bool)base.Convert(value, targetType, parameter, culture) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public override object ConvertBack(object value, Type targetTypes, object parameter, System.Globalization.CultureInfo culture)
