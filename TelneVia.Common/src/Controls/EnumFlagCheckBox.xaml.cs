@@ -124,17 +124,17 @@ namespace TelneVia.Common.Controls
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            EnumFlagCheckBox bit = d as EnumFlagCheckBox;
+            EnumFlagCheckBox checkBox = d as EnumFlagCheckBox;
             // Null and non-enum values leave the box as it is. A zero Flag always reads as set,
             // because HasFlag is true for zero.
-            if (bit != null && e.NewValue != e.OldValue && e.NewValue != null && bit.Flag != null && e.NewValue.GetType().IsEnum && bit.Flag.GetType().IsEnum)
+            if (checkBox != null && e.NewValue != e.OldValue && e.NewValue != null && checkBox.Flag != null && e.NewValue.GetType().IsEnum && checkBox.Flag.GetType().IsEnum)
             {
                 // This raises chk_Checked or chk_Unchecked. CheckedChanged then finds the flag
                 // already matching and writes nothing back.
-                bit.chk.IsChecked = ((Enum)e.NewValue).HasFlag((Enum)bit.Flag);
+                checkBox.chk.IsChecked = ((Enum)e.NewValue).HasFlag((Enum)checkBox.Flag);
                 // Command fires here both for changes from the source and for the write-back after
                 // a user toggle.
-                bit.Command?.Execute(bit.CommandParameter);
+                checkBox.Command?.Execute(checkBox.CommandParameter);
             }
         }
 

@@ -57,13 +57,13 @@ namespace TelneVia.Common.Controls
         }
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            EnumFlagComboBox obj = d as EnumFlagComboBox;
-            if(obj == null || e.NewValue == e.OldValue || e.NewValue == null || !e.NewValue.GetType().IsEnum || !(obj.Flag is Enum))
+            EnumFlagComboBox control = d as EnumFlagComboBox;
+            if(control == null || e.NewValue == e.OldValue || e.NewValue == null || !e.NewValue.GetType().IsEnum || !(control.Flag is Enum))
                 return;
 
             // HasFlag is true only when every bit of Flag is set in the value. A Flag whose value
             // is zero always reads as set.
-            obj.cbo.SelectedValue = (e.NewValue as Enum).HasFlag(obj.Flag as Enum);
+            control.cbo.SelectedValue = (e.NewValue as Enum).HasFlag(control.Flag as Enum);
         }
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

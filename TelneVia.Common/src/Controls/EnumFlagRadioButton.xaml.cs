@@ -27,13 +27,13 @@ namespace TelneVia.Common.Controls
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            EnumFlagRadioButton obj = d as EnumFlagRadioButton;
-            if(obj == null || e.NewValue == e.OldValue || !(e.NewValue is Enum) || !(obj.Flag is Enum))
+            EnumFlagRadioButton control = d as EnumFlagRadioButton;
+            if(control == null || e.NewValue == e.OldValue || !(e.NewValue is Enum) || !(control.Flag is Enum))
                 return;
 
             // Setting the inner radio button raises Checked or Unchecked, which re-enters
             // CheckedChanged. There the bit already matches, so only IsChecked is updated.
-            obj.rdo.IsChecked = (e.NewValue as Enum).HasFlag(obj.Flag as Enum);
+            control.rdo.IsChecked = (e.NewValue as Enum).HasFlag(control.Flag as Enum);
         }
 
         /// <summary>

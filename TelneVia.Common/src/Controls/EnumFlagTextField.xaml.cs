@@ -46,16 +46,16 @@ namespace TelneVia.Common.Controls
         /// </summary>
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            EnumFlagTextField obj = d as EnumFlagTextField;
-            if(obj == null || e.NewValue == e.OldValue || e.NewValue == null || !e.NewValue.GetType().IsEnum || !obj.Flag.GetType().IsEnum)
+            EnumFlagTextField control = d as EnumFlagTextField;
+            if(control == null || e.NewValue == e.OldValue || e.NewValue == null || !e.NewValue.GetType().IsEnum || !control.Flag.GetType().IsEnum)
                 return;
 
             // HasFlag requires every bit of Flag to be set. A zero Flag always shows
             // DisplayValueSet.
-            if((e.NewValue as Enum).HasFlag(obj.Flag as Enum))
-                obj.DisplayValue = obj.DisplayValueSet;
+            if((e.NewValue as Enum).HasFlag(control.Flag as Enum))
+                control.DisplayValue = control.DisplayValueSet;
             else
-                obj.DisplayValue = obj.DisplayValueNotSet;
+                control.DisplayValue = control.DisplayValueNotSet;
         }
     }
 }
