@@ -58,7 +58,7 @@ namespace TelneVia.Usb
     {
       get
       {
-        return device == null; ;
+        return device == null;
       }
       protected set { }
     }
@@ -157,7 +157,7 @@ namespace TelneVia.Usb
       lock (this)
       {
         Write(TargetDevice.PPLite, Command.ReadFWVersion);
-        vBytes = ContinousSafeRead(3);
+        vBytes = ContinuousSafeRead(3);
       }
       if (vBytes != null && vBytes.Length == 3)
       {
@@ -181,12 +181,12 @@ namespace TelneVia.Usb
         if (force || !continuousReadActive)
         {
           Write(TargetDevice.PPLite, Command.ReadActiveInterface);
-          var i2cActive = ContinousSafeRead(1);
+          var activeInterface = ContinuousSafeRead(1);
           // Any byte other than 0xF1 (I2C) or 0xF0 (SPI) gives UNKNOWN, including the zero-filled
           // buffer returned when no reply arrives.
-          if (i2cActive[0] == (byte) IoInterfaceType.I2C || i2cActive[0] == (byte) IoInterfaceType.SPI)
+          if (activeInterface[0] == (byte) IoInterfaceType.I2C || activeInterface[0] == (byte) IoInterfaceType.SPI)
           {
-            IoType = (IoInterfaceType) i2cActive[0];
+            IoType = (IoInterfaceType) activeInterface[0];
           }
           else
           {
@@ -398,7 +398,7 @@ namespace TelneVia.Usb
         // len goes into the header as the expected reply length.
         Write(TargetDevice.GP31_40, Command.ReadData, opcode, len);
 
-        return ContinousSafeRead(len);
+        return ContinuousSafeRead(len);
       }
     }
 
@@ -408,7 +408,7 @@ namespace TelneVia.Usb
     /// <summary>
     /// A stream package is exactly 64 bytes and starts with C1 AA (first) or C2 55 (second).
     /// </summary>
-    private bool isFirstContinousPackage(byte[] data)
+    private bool isFirstContinuousPackage(byte[] data)
     {
       if (data != null && data.Length == 64)
       {
@@ -421,7 +421,7 @@ namespace TelneVia.Usb
       return false;
     }
 
-    private bool isSecondContinousPackage(byte[] data)
+    private bool isSecondContinuousPackage(byte[] data)
     {
       if (data != null && data.Length == 64)
       {
@@ -439,7 +439,7 @@ namespace TelneVia.Usb
     /// reads (default 30) skip tagged packages, and the first untagged read is taken as the reply
     /// and cut to len. If none is found, len zero bytes are returned.
     /// </summary>
-    private Byte[] ContinousSafeRead(int len, uint fail = 30)
+    private Byte[] ContinuousSafeRead(int len, uint fail = 30)
     {
       Byte[] safeBytes = null;
       if (continuousReadActive)
@@ -448,7 +448,7 @@ namespace TelneVia.Usb
         {
           fail--;
           var rawBytes = Read(64, 100);
-          if (isFirstContinousPackage(rawBytes) || isSecondContinousPackage(rawBytes))
+          if (isFirstContinuousPackage(rawBytes) || isSecondContinuousPackage(rawBytes))
           {
             dirty = dirty < 100000 ? dirty + 1 : 1;
           }
@@ -624,12 +624,12 @@ namespace TelneVia.Usb
         Byte[] stickyBuffer = null;
 
         fixBuffer = Read(64, 1); //Read at most one package
-        if (isFirstContinousPackage(fixBuffer))
+        if (isFirstContinuousPackage(fixBuffer))
         {
           //The first package arrived
           stickyBuffer = fixBuffer;
           fixBuffer = Read(64, 10); // Read at most two packages (first magic and second magic) 
-          if (isSecondContinousPackage(fixBuffer))
+          if (isSecondContinuousPackage(fixBuffer))
           {
             var SecondMagicPackage = fixBuffer;
             // A complete frame resets the discard counter.
