@@ -133,7 +133,7 @@ namespace TelneVia.Usb
     public override ChipType GetChipType()
     {
       ChipType chipType = ChipType.UNKNOWN;
-      var gpi = Read(0x007A, 0x00E3, 4);
+      var gpi = Read((ushort) AS6031.RemoteCommand.RC_RAA_RD, (ushort) AS6031.StatusResultRegisterAddress.SRR_GPI, 4);
       var decode = gpi.ToUInt32().GetBitRange(7, 7);
       if (decode == 0)
       {
@@ -381,7 +381,7 @@ namespace TelneVia.Usb
     {
       if (SRR_GPI == null)
       {
-        SRR_GPI = Read(0x007A, 0x00E3, 4).ToUInt32();
+        SRR_GPI = Read((ushort) AS6031.RemoteCommand.RC_RAA_RD, (ushort) AS6031.StatusResultRegisterAddress.SRR_GPI, 4).ToUInt32();
       }
 
       UInt32 SRR_UINT32;

@@ -202,7 +202,7 @@ namespace TelneVia.Usb
     {
       if (SRR_GPI == null)
       {
-        SRR_GPI = Read(0x007A, 0x00E3, 4).ToUInt32();
+        SRR_GPI = Read((ushort) AS6031.RemoteCommand.RC_RAA_RD, (ushort) AS6031.StatusResultRegisterAddress.SRR_GPI, 4).ToUInt32();
       }
 
       UInt32 SRR_UINT32;
@@ -248,7 +248,7 @@ namespace TelneVia.Usb
     public override ChipType GetChipType()
     {
       ChipType chipType = ChipType.UNKNOWN;
-      var gpi = Read(0x007A, 0x00E3, 4);
+      var gpi = Read((ushort) AS6031.RemoteCommand.RC_RAA_RD, (ushort) AS6031.StatusResultRegisterAddress.SRR_GPI, 4);
       // Bit 7 of the reading selects the model. A 1 is confirmed by TestChipConnection, so an
       // all-ones reading is never reported as AS6040.
       var decode = gpi.ToUInt32().GetBitRange(7, 7);
@@ -338,7 +338,9 @@ namespace TelneVia.Usb
       byte[] opcode = null;
       if (index == null)
       {
-        if (value == 0x007A || value == 0x007B || value == 0x005A || value == 0x005B || value == 0x005C)
+        if (value == (ushort) AS6031.RemoteCommand.RC_RAA_RD || value == (ushort) AS6031.RemoteCommand.RC_FWD_RD ||
+            value == (ushort) AS6031.RemoteCommand.RC_RAA_WR || value == (ushort) AS6031.RemoteCommand.RC_FWD_WR ||
+            value == (ushort) AS6031.RemoteCommand.RC_FWC_WR)
         {
           opcode = new byte[2] {(byte) value, 0};
         }
@@ -374,7 +376,7 @@ namespace TelneVia.Usb
           val = (UInt32) index;
         }
 
-        if (val < 256 && value != 0x005C)
+        if (val < 256 && value != (ushort) AS6031.RemoteCommand.RC_FWC_WR)
         {
           opcode = new byte[2] {(byte) value, (byte) val};
         }
