@@ -34,7 +34,7 @@ namespace TelneVia.Usb
     /// <summary>
     /// Returns 120 zero bytes and never null, so a caller gets a frame on every call.
     /// </summary>
-    internal override byte[] ContinuousRead() { return new byte[(120)]; }
+    internal override byte[] ContinuousRead() { return new byte[120]; }
 
     public override void Write(ushort value, object index, byte[] data, ushort len = 0xFFFF) { }
 

@@ -16,13 +16,13 @@ namespace TelneVia.Usb
     public sealed class DeviceManager : DeviceManager<PicoProgInterface>
     {
       private static UsbId UsbId_PICOPROG_BLANK =
-        new UsbId((UInt16) 0x194E, (UInt16) 0x100A);
+        new UsbId(0x194E, 0x100A);
 
       private static UsbId UsbId_PICOPROG_UNIPROG =
-        new UsbId((UInt16) 0x194E, (UInt16) 0x1010);
+        new UsbId(0x194E, 0x1010);
 
       private static UsbId UsbId_PICOPROG_LITE =
-        new UsbId((UInt16) 0x194E, (UInt16) 0x1014);
+        new UsbId(0x194E, 0x1014);
 
       private string firmwarePath;
 
@@ -209,7 +209,7 @@ namespace TelneVia.Usb
       get { return _SharedDeviceManager.Value; }
     }
 
-    #region Prooperties
+    #region Properties
 
     /// <summary>
     /// Used as the identity key when matching enumerated devices against known ones.
