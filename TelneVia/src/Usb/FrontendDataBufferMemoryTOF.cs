@@ -5,7 +5,7 @@ namespace TelneVia.Usb
     public partial class AS6031 : Chip
     {
         /// <summary>
-        /// The TOF layout of the frontend data buffer (0x80 - 0x9B); Read is in AS6031.2.cs.
+        /// The TOF layout of the frontend data buffer (0x80 - 0x9B); Read is in AS6031.FrontendDataBuffer.cs.
         /// </summary>
         public partial class FrontendDataBufferMemoryTOF : Memory
         {
