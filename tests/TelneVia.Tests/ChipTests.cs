@@ -37,7 +37,7 @@ namespace TelneVia.Tests
       Assert.Equal(AS6031.InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS, device.ConfigurationRegister.CR_IEH);
       Assert.Equal(5u, device.SpecialHandlingRegister.SHR_TOF_RATE);
       Assert.Equal(0x1E0u, device.StatusResultRegister.SRR_FWU_RNG);
-      Assert.Equal(8000000u, device.GuessedHSOFrequnecy);
+      Assert.Equal(8000000u, device.GuessedHSOFrequency);
       // Enums read only as many bytes as their type holds.
       Assert.Equal(AS6031.SystemStatus.RST_FLAG, new byte[] { (byte) AS6031.SystemStatus.RST_FLAG, 0xFF, 0xFF, 0xFF }.ToEnum<AS6031.SystemStatus>());
       Assert.Equal(AS6031.StatusResultRegisterAddress.SRR_GPI, new byte[] { 0x00, 0xE3, 0xFF }.ToEnum<AS6031.StatusResultRegisterAddress>());

@@ -78,7 +78,7 @@ namespace TelneVia.Usb
         /// <summary>
         /// The nominal high speed oscillator frequency in Hz that GuessHCO derives from HCC.
         /// </summary>
-        public uint GuessedHSOFrequnecy { get; private set; } = 4000000u;
+        public uint GuessedHSOFrequency { get; private set; } = 4000000u;
         /// <summary>
         /// The number of hits summed up in FDB_US_TOF_SUM_OF_ALL_*, read from CR_USM_TOF by SetupMeasurement.
         /// </summary>
@@ -96,7 +96,7 @@ namespace TelneVia.Usb
         /// <summary>
         /// The nominal high speed clock period in s.
         /// </summary>
-        public double HSCIdealPeriod { get { return 1.0 / GuessedHSOFrequnecy; } }
+        public double HSCIdealPeriod { get { return 1.0 / GuessedHSOFrequency; } }
         /// <summary>
         /// If true the calculated display values use HSCPeriod, else HSCIdealPeriod.
         /// </summary>
@@ -264,15 +264,15 @@ namespace TelneVia.Usb
                 // Registers 0xC0 to 0xCE are 4 bytes apart in the generated data, so for example
                 // 0xC3 starts at offset 12.
                 offset = (i - 0xC0) * 4;
-                s += string.Format(fs, data.ToUInt32(offset).ToString("X8"), ConfigurationRegister.AddressToName[i], ((ushort)i).ToString("X2"));
+                s += string.Format(fs, data.ToUInt32(offset).ToString("X8"), ConfigurationRegister.AddressToName[i], i.ToString("X2"));
             }
             // The special handling registers are not part of ConfigurationRegister.GenData, so
             // each one is appended as a separate line.
-            s += string.Format(fs, ((uint)SpecialHandlingRegister.SHR_TOF_RATE).ToString("X8"), nameof(SpecialHandlingRegister.SHR_TOF_RATE), ((ushort)SpecialHandlingRegisterAddress.SHR_TOF_RATE).ToString("X2"));
-            s += string.Format(fs, ((uint)SpecialHandlingRegister.SHR_USM_RLS_DLY_U).ToString("X8"), nameof(SpecialHandlingRegister.SHR_USM_RLS_DLY_U), ((ushort)SpecialHandlingRegisterAddress.SHR_USM_RLS_DLY_U).ToString("X2"));
-            s += string.Format(fs, ((uint)SpecialHandlingRegister.SHR_USM_RLS_DLY_D).ToString("X8"), nameof(SpecialHandlingRegister.SHR_USM_RLS_DLY_D), ((ushort)SpecialHandlingRegisterAddress.SHR_USM_RLS_DLY_D).ToString("X2"));
-            s += string.Format(fs, ((uint)SpecialHandlingRegister.SHR_ZCD_FHL_U).ToString("X8"), nameof(SpecialHandlingRegister.SHR_ZCD_FHL_U), ((ushort)SpecialHandlingRegisterAddress.SHR_ZCD_FHL_U).ToString("X2"));
-            s += string.Format(fs, ((uint)SpecialHandlingRegister.SHR_ZCD_FHL_D).ToString("X8"), nameof(SpecialHandlingRegister.SHR_ZCD_FHL_D), ((ushort)SpecialHandlingRegisterAddress.SHR_ZCD_FHL_D).ToString("X2"));
+            s += string.Format(fs, SpecialHandlingRegister.SHR_TOF_RATE.ToString("X8"), nameof(SpecialHandlingRegister.SHR_TOF_RATE), ((ushort)SpecialHandlingRegisterAddress.SHR_TOF_RATE).ToString("X2"));
+            s += string.Format(fs, SpecialHandlingRegister.SHR_USM_RLS_DLY_U.ToString("X8"), nameof(SpecialHandlingRegister.SHR_USM_RLS_DLY_U), ((ushort)SpecialHandlingRegisterAddress.SHR_USM_RLS_DLY_U).ToString("X2"));
+            s += string.Format(fs, SpecialHandlingRegister.SHR_USM_RLS_DLY_D.ToString("X8"), nameof(SpecialHandlingRegister.SHR_USM_RLS_DLY_D), ((ushort)SpecialHandlingRegisterAddress.SHR_USM_RLS_DLY_D).ToString("X2"));
+            s += string.Format(fs, SpecialHandlingRegister.SHR_ZCD_FHL_U.ToString("X8"), nameof(SpecialHandlingRegister.SHR_ZCD_FHL_U), ((ushort)SpecialHandlingRegisterAddress.SHR_ZCD_FHL_U).ToString("X2"));
+            s += string.Format(fs, SpecialHandlingRegister.SHR_ZCD_FHL_D.ToString("X8"), nameof(SpecialHandlingRegister.SHR_ZCD_FHL_D), ((ushort)SpecialHandlingRegisterAddress.SHR_ZCD_FHL_D).ToString("X2"));
 
             File.WriteAllText(path, s);
         }
@@ -319,7 +319,7 @@ namespace TelneVia.Usb
             // CR_IEH.IRQ_EN_TSQ_FNS - the free measurement mode: The task sequencer IRQ mask enable bit allows a direct IRQ when the DSP result memory for the current task sequencer cycle is ready to be sampled.
             // CR_IEH.IRQ_EN_FW_S - If the FW interface is finished IRQ in firmware mode - the same info is in the SHR_IRQ_FLAG
             InterruptErrorhandlingFlags ieh = Read<ConfigurationRegisterAddress>(ConfigurationRegisterAddress.CR_IEH, 4).ToEnum<InterruptErrorhandlingFlags>(0);
-            bool irqEnTqsFns = ieh.HasFlag(InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS);
+            bool irqEnTsqFns = ieh.HasFlag(InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS);
             bool irqEnFwS = ieh.HasFlag(InterruptErrorhandlingFlags.IRQ_EN_FW_S);
 
             // SHR_TOF_RATE - TOF_FR is the frequency the Current Source is enabled. If all bits of this value is equal 0, the echo detection and the TOF measurement is disabled
@@ -339,7 +339,7 @@ namespace TelneVia.Usb
             bool valid = false;
 
             // do we have core requirements
-            if (irqEnTqsFns || irqEnFwS) // we did it
+            if (irqEnTsqFns || irqEnFwS) // we did it
             {
                 // When an interrupt mode is enabled and TOF is active, the setup is valid only if
                 // MCM is set. Without TOF, the interrupt alone is enough.
@@ -710,7 +710,7 @@ namespace TelneVia.Usb
                 ClockPowerManagementFlags tmp = mem;
                 // Bit 8 is cleared only for the calibration, and the original CR_CPM value is
                 // written back afterwards. If CalibrateHSC throws, the restore is skipped.
-                tmp &= (ClockPowerManagementFlags)0xFFFFFEFF;
+                tmp &= ~ClockPowerManagementFlags.HSC_DIV;
                 Write((ushort)ConfigurationRegisterAddress.CR_CPM, ToByteParam(tmp));
 
                 CalibrateHSC();
@@ -720,12 +720,12 @@ namespace TelneVia.Usb
                 if (HCC > (7.733248E6 + 3.86624E6) / 2)
                 {
                     // we likely have a 7.733248MHz internal clock as source
-                    GuessedHSOFrequnecy = 8000000u;
+                    GuessedHSOFrequency = 8000000u;
                 }
                 else
                 {
                     // we likely have a 3.86624MHz internal clock as source
-                    GuessedHSOFrequnecy = 4000000u;
+                    GuessedHSOFrequency = 4000000u;
                 }
 
                 Write((ushort)ConfigurationRegisterAddress.CR_CPM, ToByteParam(mem));
@@ -751,12 +751,12 @@ namespace TelneVia.Usb
                 if (HCC > (7.733248E6 + 3.86624E6) / 2)
                 {
                     // we likely have a 7.733248MHz internal clock as source
-                    GuessedHSOFrequnecy = 8000000u;
+                    GuessedHSOFrequency = 8000000u;
                 }
                 else
                 {
                     // we likely have a 3.86624MHz internal clock as source
-                    GuessedHSOFrequnecy = 4000000u;
+                    GuessedHSOFrequency = 4000000u;
                 }
             }
         }
@@ -1013,13 +1013,13 @@ namespace TelneVia.Usb
             // The result is always exactly SRR_FWU_RNG bytes long: longer code is cut off and
             // shorter code is padded with zeros. SRR_FWU_RNG must already be loaded for this to
             // work.
-            if (length > (long)StatusResultRegister.SRR_FWU_RNG)
+            if (length > StatusResultRegister.SRR_FWU_RNG)
             {
                 newCode = code.Take((int)StatusResultRegister.SRR_FWU_RNG).ToArray();
             }
             else
             {
-                long toAdd = (long)StatusResultRegister.SRR_FWU_RNG - length;
+                long toAdd = StatusResultRegister.SRR_FWU_RNG - length;
                 while (toAdd != 0)
                 {
                     code.Add(0x00);
@@ -1172,7 +1172,7 @@ namespace TelneVia.Usb
             // are then dropped, and the rest is written starting at offset 32.
             if (code != null)
             {
-                if(code.Length > (long)StatusResultRegister.SRR_FWU_RNG)
+                if(code.Length > StatusResultRegister.SRR_FWU_RNG)
                 {
                     throw new TelneViaUsbException(TelneViaUsbException.ErrorCode.INVALID_FIRMWARE_CODE);
                 }

@@ -13,7 +13,7 @@ namespace TelneVia.Usb
         public static AS6031.ConfigurationErrorFlags VerifyConfiguration(this UInt32 i, ushort address)
         {
             AS6031.ConfigurationErrorFlags ret = AS6031.ConfigurationErrorFlags.ALL_OK;
-            if (address == 0xC5)
+            if (address == (ushort)AS6031.ConfigurationRegisterAddress.CR_CPM)
             {
                 AS6031.ClockPowerManagementFlags flags = (AS6031.ClockPowerManagementFlags)i;
                 bool divDefined = flags.HasFlag(AS6031.ClockPowerManagementFlags.HSC_DIV);
