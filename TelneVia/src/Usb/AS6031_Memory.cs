@@ -497,14 +497,14 @@ namespace TelneVia.Usb
                 {
                     // address is a word address, so the offset is (word - address) * 4 bytes. With
                     // address 128, word 130 sits at byte 8, 131 at 12, 134 at 24 and 135 at 28.
-                    FDB_US_AM_U = data.ToUInt32((130 - address) * 4);
-                    FDB_US_AM_D = data.ToUInt32((134 - address) * 4);
+                    FDB_US_AM_U = data.ToUInt32(((ushort)FrontendDataBufferAddressTOF.FDB_US_AM_U - address) * 4);
+                    FDB_US_AM_D = data.ToUInt32(((ushort)FrontendDataBufferAddressTOF.FDB_US_AM_D - address) * 4);
                 }
 
                 if (amc)
                 {
-                    FDB_US_AMC_VH = data.ToUInt32((131 - address) * 4);
-                    FDB_US_AMC_VL = data.ToUInt32((135 - address) * 4);
+                    FDB_US_AMC_VH = data.ToUInt32(((ushort)FrontendDataBufferAddressTOF.FDB_US_AMC_VH - address) * 4);
+                    FDB_US_AMC_VL = data.ToUInt32(((ushort)FrontendDataBufferAddressTOF.FDB_US_AMC_VL - address) * 4);
                 }
 
                 // The calibrated or ideal clock period is chosen once here so that the gradient,
@@ -605,8 +605,8 @@ namespace TelneVia.Usb
 
                 // The raw word is scaled by the clock period in ns divided by 65536. For example,
                 // a raw value of 131072 with a 250 ns period gives 131072 * 250 / 65536 = 500.
-                FDB_US_AMC_VH = data.ToUInt32((131 - address) * 4) * period / 65536;
-                FDB_US_AMC_VL = data.ToUInt32((135 - address) * 4) * period / 65536;
+                FDB_US_AMC_VH = data.ToUInt32(((ushort)FrontendDataBufferAddressTOF.FDB_US_AMC_VH - address) * 4) * period / 65536;
+                FDB_US_AMC_VL = data.ToUInt32(((ushort)FrontendDataBufferAddressTOF.FDB_US_AMC_VL - address) * 4) * period / 65536;
             }
         }
 

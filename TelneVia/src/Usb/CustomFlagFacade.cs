@@ -242,7 +242,7 @@ namespace TelneVia.Usb
                                 break;
                             }
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
                             continue;
                         }

@@ -61,7 +61,7 @@ namespace TelneVia.Usb
                             collection.Create(r.Address, f.Number);
                         }
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         continue;
                     }

@@ -80,7 +80,7 @@ namespace TelneVia.Usb
                                     // Item addresses are in words and chunk offsets in bytes: an
                                     // item at word 0x12 in a chunk starting at byte 64 begins 8
                                     // bytes into the chunk data.
-                                    byte[] data = c.data.Skip(startOfData).Take((int)m.length).ToArray();
+                                    byte[] data = c.data.Skip(startOfData).Take(m.length).ToArray();
                                     // apply data from the chunk to the memory item
                                     m.Read(data);
                                     break;
