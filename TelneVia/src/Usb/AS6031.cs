@@ -315,24 +315,24 @@ namespace TelneVia.Usb
             #region setup measument read
 
             // CR_MRG_TS.TS_MCM - the state of the MCM bit in the task sequencer control register is otherwise fixed
-            bool hasMCM = Read<ConfigurationRegisterAddress>(ConfigurationRegisterAddress.CR_MRG_TS, 4).ToEnum<MeasureRateGeneratorTaskSequencerFlags>(0).HasFlag(MeasureRateGeneratorTaskSequencerFlags.TS_MCM);
+            bool hasMCM = Read(ConfigurationRegisterAddress.CR_MRG_TS, 4).ToEnum<MeasureRateGeneratorTaskSequencerFlags>(0).HasFlag(MeasureRateGeneratorTaskSequencerFlags.TS_MCM);
             // CR_IEH.IRQ_EN_TSQ_FNS - the free measurement mode: The task sequencer IRQ mask enable bit allows a direct IRQ when the DSP result memory for the current task sequencer cycle is ready to be sampled.
             // CR_IEH.IRQ_EN_FW_S - If the FW interface is finished IRQ in firmware mode - the same info is in the SHR_IRQ_FLAG
-            InterruptErrorhandlingFlags ieh = Read<ConfigurationRegisterAddress>(ConfigurationRegisterAddress.CR_IEH, 4).ToEnum<InterruptErrorhandlingFlags>(0);
+            InterruptErrorhandlingFlags ieh = Read(ConfigurationRegisterAddress.CR_IEH, 4).ToEnum<InterruptErrorhandlingFlags>(0);
             bool irqEnTsqFns = ieh.HasFlag(InterruptErrorhandlingFlags.IRQ_EN_TSQ_FNS);
             bool irqEnFwS = ieh.HasFlag(InterruptErrorhandlingFlags.IRQ_EN_FW_S);
 
             // SHR_TOF_RATE - TOF_FR is the frequency the Current Source is enabled. If all bits of this value is equal 0, the echo detection and the TOF measurement is disabled
-            uint tofRate = Read<SpecialHandlingRegisterAddress>(SpecialHandlingRegisterAddress.SHR_TOF_RATE, 4).ToUInt32(0).GetBitRange(5, 0);
+            uint tofRate = Read(SpecialHandlingRegisterAddress.SHR_TOF_RATE, 4).ToUInt32(0).GetBitRange(5, 0);
             // TS_NOC - the number of cycles is a 9-bit field, allowing from 1 to 512 cycles. A value of all 0s is not allowed and will have the same effect as number = 1
-            uint tsNoc = Read<ConfigurationRegisterAddress>(ConfigurationRegisterAddress.CR_TPM, 4).ToUInt32(0).GetBitRange(9, 0);
+            uint tsNoc = Read(ConfigurationRegisterAddress.CR_TPM, 4).ToUInt32(0).GetBitRange(9, 0);
 
             // True'ish if the user activated the TOF sub system
             bool hasTOF = tofRate > 0 && tsNoc != 0;
 
             // The 5-bit field in bits 12 to 8 of CR_USM_TOF is read on every setup, so
             // TOF_HIT_SUM_NO follows the chip rather than the local register copy.
-            TOF_HIT_SUM_NO = (byte)Read<ConfigurationRegisterAddress>(ConfigurationRegisterAddress.CR_USM_TOF, 4).ToUInt32(0).GetBitRange(12, 8);
+            TOF_HIT_SUM_NO = (byte)Read(ConfigurationRegisterAddress.CR_USM_TOF, 4).ToUInt32(0).GetBitRange(12, 8);
 
             #endregion
 
@@ -431,7 +431,7 @@ namespace TelneVia.Usb
                 // that the update checks in InternalMeasurementUpdate still see the current flags.
                 if ((uint)StatusResultRegister.SRR_FEP_STF == 0)
                 {
-                    StatusResultRegister.SRR_FEP_STF = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_FEP_STF, 4).ToEnum<FrontendProcessingStatusFlags>(0);
+                    StatusResultRegister.SRR_FEP_STF = Read(StatusResultRegisterAddress.SRR_FEP_STF, 4).ToEnum<FrontendProcessingStatusFlags>(0);
                 }
 
                 // The flags are cleared only after the buffers and status have been read. Clearing
@@ -623,7 +623,7 @@ namespace TelneVia.Usb
         {
             ConfigurationRegister.CR_WD_DIS = Watchdog.WatchdogDisable;
             ConfigurationRegister.Commit(ConfigurationRegisterAddress.CR_WD_DIS);
-            StatusResultRegister.SRR_MSC_STF = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_MSC_STF, 4).ToEnum<MiscellaneousStatusFlags>(0);
+            StatusResultRegister.SRR_MSC_STF = Read(StatusResultRegisterAddress.SRR_MSC_STF, 4).ToEnum<MiscellaneousStatusFlags>(0);
         }
         /// <summary>
         /// Enables the watchdog timer.
@@ -636,7 +636,7 @@ namespace TelneVia.Usb
         {
             ConfigurationRegister.CR_WD_DIS = Watchdog.WatchdogEnable;
             ConfigurationRegister.Commit(ConfigurationRegisterAddress.CR_WD_DIS);
-            StatusResultRegister.SRR_MSC_STF = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_MSC_STF, 4).ToEnum<MiscellaneousStatusFlags>(0);
+            StatusResultRegister.SRR_MSC_STF = Read(StatusResultRegisterAddress.SRR_MSC_STF, 4).ToEnum<MiscellaneousStatusFlags>(0);
         }
         /// <summary>
         /// Perfoms a system reset of the AS6031.
@@ -696,7 +696,7 @@ namespace TelneVia.Usb
         public double CalibrateHSC()
         {
             Invoke(MeasureTaskRequestParams.EC_MT_REQ_TM, timeout: 100);
-            StatusResultRegister.SRR_HCC_VAL = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_HCC_VAL, 4).ToUInt32();
+            StatusResultRegister.SRR_HCC_VAL = Read(StatusResultRegisterAddress.SRR_HCC_VAL, 4).ToUInt32();
             HCC = StatusResultRegister.SRR_HCC_VAL.HCCClock();
 
             return HCC;
@@ -705,7 +705,7 @@ namespace TelneVia.Usb
         {
             if (force)
             {
-                ClockPowerManagementFlags mem = Read<ConfigurationRegisterAddress>(ConfigurationRegisterAddress.CR_CPM, 4).ToEnum<ClockPowerManagementFlags>(0);
+                ClockPowerManagementFlags mem = Read(ConfigurationRegisterAddress.CR_CPM, 4).ToEnum<ClockPowerManagementFlags>(0);
 
                 ClockPowerManagementFlags tmp = mem;
                 // Bit 8 is cleared only for the calibration, and the original CR_CPM value is
@@ -737,7 +737,7 @@ namespace TelneVia.Usb
                 if (HCC < 2)
                 {
                     // force it
-                    StatusResultRegister.SRR_HCC_VAL = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_HCC_VAL, 4).ToUInt32();
+                    StatusResultRegister.SRR_HCC_VAL = Read(StatusResultRegisterAddress.SRR_HCC_VAL, 4).ToUInt32();
                     HCC = StatusResultRegister.SRR_HCC_VAL.HCCClock();
                 }
 
@@ -767,7 +767,7 @@ namespace TelneVia.Usb
         public double ReloadVCCVoltage()
         {
             Invoke(MeasureTaskRequestParams.EC_MT_REQ_VCC, timeout: 100);
-            uint data = Read<StatusResultRegisterAddress>(StatusResultRegisterAddress.SRR_VCC_VAL, 4).ToUInt32();
+            uint data = Read(StatusResultRegisterAddress.SRR_VCC_VAL, 4).ToUInt32();
             VCCVoltage = data.VCCVoltage();
 
             return VCCVoltage;

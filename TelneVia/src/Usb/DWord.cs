@@ -46,7 +46,7 @@ namespace TelneVia.Usb
                     // With Signed set, 0xFFFFFFFF is read as -1, so with Factor 0.5 the result is
                     // -0.5 instead of about 2.1e9.
                     if (Signed)
-                        return (Double)SignedValue * Factor;
+                        return SignedValue * Factor;
                     else
                         return Value * Factor;
                 }
